@@ -166,9 +166,9 @@ namespace DemoSSTS
                         LineObj tbArrow = new LineObj(Color.Red, 0, Math.Round(hls[i], 1), (float)myPane.XAxis.Scale.Max, Math.Round(hls[i], 1));
                         tbArrow.IsClippedToChartRect = true;
                         tbArrow.ZOrder = ZOrder.E_BehindCurves;
-                        tbArrow.Style = DashStyle.DashDot;
+                        tbArrow.Line.Style = DashStyle.DashDot;
                         tbArrow.Location.CoordinateFrame = CoordType.XChartFractionYPaneFraction;
-                        tbArrow.PenWidth = 1.2f;
+                        tbArrow.Line.Width = 1.2f;
 
                         myPane.GraphObjList.Add(tbArrow);
                     }
@@ -186,9 +186,9 @@ namespace DemoSSTS
                         LineObj tbArrow = new LineObj(Color.Red, 0, Math.Round(hls[i], 1), (float)myPane.XAxis.Scale.Max, Math.Round(hls[i], 1));
                         tbArrow.IsClippedToChartRect = true;
                         tbArrow.ZOrder = ZOrder.E_BehindCurves;
-                        tbArrow.Style = DashStyle.DashDot;
+                        tbArrow.Line.Style = DashStyle.DashDot;
                         tbArrow.Location.CoordinateFrame = CoordType.XChartFractionYPaneFraction;
-                        tbArrow.PenWidth = 1.2f;
+                        tbArrow.Line.Width = 1.2f;
                         myPane.GraphObjList.Add(tbArrow);
                     }
                 }
