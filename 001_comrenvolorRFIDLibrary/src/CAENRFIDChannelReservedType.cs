@@ -1,0 +1,10 @@
+namespace com.renvolor.RFIDLibrary
+{
+	/*
+	 * Channel Types
+	 */
+	public enum CAENRFIDChannelReservedType
+	{
+		StandardChannel
+	}
+}
