@@ -89,6 +89,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AnEventInventoryWithNoTagEndsWithoutAnEvent()
+        {
+            int events = 0;
+            reader.CAENRFIDEvent += (sender, e) => events++;
+            Task inventory = Task.Run(() => reader.GetSource("Source_0").EventInventoryTag());
+
+            Request();
+            stream.Write(Avp(2, 0, 0), 0, 8);
+
+            Assert.True(inventory.Wait(5000));
+            Assert.Equal(0, events);
+        }
+
+        [Fact]
         public void TwoRepliesInOneReadEachReachTheirCaller()
         {
             Task<byte[]> two = ReadTag(2), four = ReadTag(4);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -77,6 +78,48 @@ namespace Tests
                          Assert.Throws<CAENRFIDException>(() => source.ReadTagData_EPC_C1G2(Tag(0), 3, 4095, 2)).Message);
             Assert.Equal("RFID Error:  Invalid Source Name",
                          Assert.Throws<CAENRFIDException>(() => reader.GetSource("Source_9").InventoryTag()).Message);
+        }
+
+        [Fact]
+        public void ReaderInfoGivesModelAndSerialNumber()
+        {
+            CAENRFIDReaderInfo info = reader.GetReaderInfo();
+
+            Assert.Equal("R-STANDIN", info.GetModel());
+            Assert.Equal("SN000001", info.GetSerialNumber());
+        }
+
+        [Fact]
+        public void EventInventoryRaisesOneEventPerTagInOrder()
+        {
+            List<CAENRFIDNotify> seen = new List<CAENRFIDNotify>();
+            reader.CAENRFIDEvent += (sender, e) => seen.AddRange(e.Data);
+
+            source.EventInventoryTag();
+
+            Assert.Equal(new[] { 1, 2 }, seen.Select(n => (int)n.GetTagID()[11]));
+            Assert.All(seen, n => Assert.Equal("Ant0", n.GetReadPoint()));
+            Assert.All(seen, n => Assert.InRange(n.GetDate(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1)));
+        }
+
+        [Fact]
+        public void ChannelHoldsSourcesAndTriggersUntilDeallocated()
+        {
+            CAENRFIDTrigger trigger = reader.GetTrigger("Trigger_0");
+            CAENRFIDChannel channel = reader.AllocateChannel("Channel_T", "127.0.0.1", 2000);
+
+            channel.AddSource(source);
+            Assert.False(channel.GetChannelStatus());
+            channel.AddTrigger(trigger);
+            Assert.True(channel.IsSourcePresent(source) && channel.IsTriggerPresent(trigger) && channel.GetChannelStatus());
+            channel.RemoveSource(source);
+            channel.RemoveTrigger(trigger);
+            Assert.False(channel.IsSourcePresent(source) || channel.IsTriggerPresent(trigger));
+            Assert.Contains("Source not in Channel", Assert.Throws<CAENRFIDException>(() => channel.RemoveSource(source)).Message);
+
+            reader.DeallocateChannel(channel);
+            Assert.Equal("RFID Error: Invalid Object", Assert.Throws<CAENRFIDException>(() => channel.AddSource(source)).Message);
+            Assert.Contains("Channel not found", Assert.Throws<CAENRFIDException>(() => channel.GetChannelStatus()).Message);
         }
 
         [Fact]
