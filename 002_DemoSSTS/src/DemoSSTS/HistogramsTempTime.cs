@@ -160,16 +160,17 @@ namespace DemoSSTS
                         obj.ZOrder = ZOrder.E_BehindCurves;
                         obj.IsClippedToChartRect = true;
                         // X is given as a fraction of the chart width, so 0 to 1 spans the whole
-                        // chart whatever the time range.
-                        obj.Location.CoordinateFrame = CoordType.XChartFractionYPaneFraction;
+                        // chart whatever the time range; Y is in degrees on the temperature scale.
+                        obj.Location.CoordinateFrame = CoordType.XChartFractionYScale;
 
                         LineObj tbArrow = new LineObj(Color.Red, 0, Math.Round(hls[i], 1), (float)myPane.XAxis.Scale.Max, Math.Round(hls[i], 1));
                         tbArrow.IsClippedToChartRect = true;
                         tbArrow.ZOrder = ZOrder.E_BehindCurves;
                         tbArrow.Line.Style = DashStyle.DashDot;
-                        tbArrow.Location.CoordinateFrame = CoordType.XChartFractionYPaneFraction;
+                        tbArrow.Location.CoordinateFrame = CoordType.XChartFractionYScale;
                         tbArrow.Line.Width = 1.2f;
 
+                        myPane.GraphObjList.Add(obj);
                         myPane.GraphObjList.Add(tbArrow);
                     }
                     else
@@ -181,14 +182,15 @@ namespace DemoSSTS
                         obj.Fill = new Fill(Color.Red);
                         obj.ZOrder = ZOrder.E_BehindCurves;
                         obj.IsClippedToChartRect = true;
-                        obj.Location.CoordinateFrame = CoordType.XChartFractionYPaneFraction;
+                        obj.Location.CoordinateFrame = CoordType.XChartFractionYScale;
 
                         LineObj tbArrow = new LineObj(Color.Red, 0, Math.Round(hls[i], 1), (float)myPane.XAxis.Scale.Max, Math.Round(hls[i], 1));
                         tbArrow.IsClippedToChartRect = true;
                         tbArrow.ZOrder = ZOrder.E_BehindCurves;
                         tbArrow.Line.Style = DashStyle.DashDot;
-                        tbArrow.Location.CoordinateFrame = CoordType.XChartFractionYPaneFraction;
+                        tbArrow.Location.CoordinateFrame = CoordType.XChartFractionYScale;
                         tbArrow.Line.Width = 1.2f;
+                        myPane.GraphObjList.Add(obj);
                         myPane.GraphObjList.Add(tbArrow);
                     }
                 }
