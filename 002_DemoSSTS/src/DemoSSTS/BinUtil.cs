@@ -1,3 +1,4 @@
+using System.IO;
 using System.Xml.Serialization;
 using DemoSSTS;
 
@@ -43,9 +44,10 @@ namespace DemoSSTS {
         /// </param>
        public static void StoreXmlBins(string FILENAME)
         {
-            // The bins are created but nothing is written to FILENAME.
             Configuration ICONF0 = new Configuration();
             CreateBins(ICONF0, 16);
+            using (FileStream file = new FileStream(FILENAME, FileMode.Create))
+                new XmlSerializer(typeof(Configuration)).Serialize(file, ICONF0);
         }
         
 
