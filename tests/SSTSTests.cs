@@ -44,8 +44,9 @@ namespace Tests
         /// <summary>
         /// Runs a WinForms job on an STA thread while a timer closes the message boxes it shows.
         /// </summary>
-        static void WithMessageBoxesClosed(Action job)
+        static int WithMessageBoxesClosed(Action job)
         {
+            int closed = 0;
             Exception error = null;
             Thread thread = new Thread(() =>
             {
@@ -54,7 +55,10 @@ namespace Tests
                     timer.Tick += (s, e) =>
                     {
                         foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().FullName.Contains("MessageBox")).ToList())
+                        {
                             box.Close();
+                            closed++;
+                        }
                     };
                     timer.Start();
                     try { job(); }
@@ -66,6 +70,35 @@ namespace Tests
             thread.Join();
             if (error != null)
                 throw new Exception("UI job failed", error);
+            return closed;
+        }
+
+        [Fact]
+        public void MainWindowConnectsShowsTheReaderAndListsTheTags()
+        {
+            string info = null;
+            object[] listed = null;
+            int messages = WithMessageBoxesClosed(() =>
+            {
+                using (MainForm window = new MainForm())
+                {
+                    window.Show();
+                    window.Controls["addressBox"].Text = "127.0.0.9";
+                    ((Button)window.Controls["connectButton"]).PerformClick();
+                    Assert.Equal("Not connected", window.Controls["readerInfoLabel"].Text);
+
+                    window.Controls["addressBox"].Text = "127.0.0.1";
+                    ((Button)window.Controls["connectButton"]).PerformClick();
+                    ((Button)window.Controls["inventoryButton"]).PerformClick();
+                    info = window.Controls["readerInfoLabel"].Text;
+                    listed = ((ListBox)window.Controls["tagList"]).Items.Cast<object>().ToArray();
+                    window.Close();
+                }
+            });
+
+            Assert.Equal(1, messages);
+            Assert.Equal("Model: R-STANDIN   Serial number: SN000001", info);
+            Assert.Equal(new object[] { "E2 00 68 0A 00 00 00 00 00 00 00 01 ", "E2 00 68 0A 00 00 00 00 00 00 00 02 " }, listed);
         }
 
         [Fact]
