@@ -167,13 +167,16 @@ namespace Tests
         [Fact]
         public void ConfigurationReadWrittenBackAndReadAgain()
         {
+            byte[] control = reader.GetSource("Source_0").ReadTagData_EPC_C1G2(tags[1], 3, 0x14, 2);
             string before = Xml(stopped, stopped.getConfigurationFromTag());
             Assert.Contains("<SamplingInterval>900</SamplingInterval>", before);
+            Assert.Contains("<EnableStartStopButton>true</EnableStartStopButton>", before);
 
             stopped.setConfigurationToTag(Parse(stopped, before.Replace("<ShelfQ10>2.5<", "<ShelfQ10>3.5<")));
 
             Assert.Equal(before.Replace("<ShelfQ10>2.5<", "<ShelfQ10>3.5<"), Xml(stopped, stopped.getConfigurationFromTag()));
             stopped.setConfigurationToTag(Parse(stopped, before));
+            Assert.Equal(control, reader.GetSource("Source_0").ReadTagData_EPC_C1G2(tags[1], 3, 0x14, 2));
         }
 
         [Fact]

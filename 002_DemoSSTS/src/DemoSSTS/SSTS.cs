@@ -1710,6 +1710,7 @@ namespace DemoSSTS
                     ((ConfigurationMeanKinetics)HistoConf.Items[2]).EnableMKTSpecified = tempConfControl.mktEnable;
                     tempConfControl.startButtonEnable = ((bf.GetBitFlag(data[1], 1) == 1) ? true : false);
                     ((ConfigurationGeneralConf)HistoConf.Items[0]).EnableStartStopButton = tempConfControl.startButtonEnable;
+                    ((ConfigurationGeneralConf)HistoConf.Items[0]).EnableStartStopButtonSpecified = tempConfControl.startButtonEnable;
                     // Bits 5 and 4 combined into 0..3. Example: bit5 = 1, bit4 = 0 gives 2, which
                     // is Mid.
                     Linear_value = (ushort)((Math.Pow(2, 1)) * bf.GetBitFlag(data[1], 5) + (Math.Pow(2, 0)) * bf.GetBitFlag(data[1], 4));
