@@ -61,7 +61,7 @@ namespace DemoSSTS
             }
         }
 
-        private SSTS Tag
+        private SSTS SelectedTag
         {
             get
             {
@@ -108,8 +108,8 @@ namespace DemoSSTS
         {
             Run(delegate
             {
-                SSTS.SSTSStatusInfo info = Tag.GetStatusInfo();
-                ushort[] revision = Tag.getChipRevision();
+                SSTS.SSTSStatusInfo info = SelectedTag.GetStatusInfo();
+                ushort[] revision = SelectedTag.getChipRevision();
                 StringBuilder text = new StringBuilder();
                 text.AppendLine("Battery level: " + batteryLevels[info.BatteryLevel]);
                 text.AppendLine("ETA alarm: " + info.ETAAlarm);
@@ -122,12 +122,12 @@ namespace DemoSSTS
                 text.AppendLine("Last temperature: " + info.LastSample + " °C");
                 text.AppendLine("MKT value: " + info.MKTValue + " °C");
                 text.AppendLine("Arrhenius value: " + info.ArrheniusValue);
-                text.AppendLine("Samples: " + Tag.getNumSamples());
-                text.AppendLine("Logging: " + Tag.IsLogging());
-                text.AppendLine("Init date: " + Tag.getInitDate());
-                text.AppendLine("Shipping date: " + Tag.getShippingDate());
-                text.AppendLine("ETA: " + Tag.getETA());
-                text.AppendLine("Stop date: " + Tag.getStopDate());
+                text.AppendLine("Samples: " + SelectedTag.getNumSamples());
+                text.AppendLine("Logging: " + SelectedTag.IsLogging());
+                text.AppendLine("Init date: " + SelectedTag.getInitDate());
+                text.AppendLine("Shipping date: " + SelectedTag.getShippingDate());
+                text.AppendLine("ETA: " + SelectedTag.getETA());
+                text.AppendLine("Stop date: " + SelectedTag.getStopDate());
                 text.AppendLine("Chip revision: " + revision[0] + "." + revision[1]);
                 outputBox.Text = text.ToString();
             });
@@ -135,17 +135,17 @@ namespace DemoSSTS
 
         private void startButton_Click(object sender, EventArgs e)
         {
-            Run(delegate { Tag.SSTSStart(); outputBox.Text = "Logging started."; });
+            Run(delegate { SelectedTag.SSTSStart(); outputBox.Text = "Logging started."; });
         }
 
         private void stopButton_Click(object sender, EventArgs e)
         {
-            Run(delegate { Tag.SSTSStop(); outputBox.Text = "Logging stopped."; });
+            Run(delegate { SelectedTag.SSTSStop(); outputBox.Text = "Logging stopped."; });
         }
 
         private void resetButton_Click(object sender, EventArgs e)
         {
-            Run(delegate { Tag.SSTSReset(); outputBox.Text = "Memory reset."; });
+            Run(delegate { SelectedTag.SSTSReset(); outputBox.Text = "Memory reset."; });
         }
 
         private void setDateButton_Click(object sender, EventArgs e)
@@ -153,7 +153,7 @@ namespace DemoSSTS
             Run(delegate
             {
                 DateTime now = DateTime.Now;
-                Tag.SetDate(now);
+                SelectedTag.SetDate(now);
                 outputBox.Text = "Tag date set to " + now + ".";
             });
         }
@@ -162,12 +162,12 @@ namespace DemoSSTS
         {
             Run(delegate
             {
-                Configuration conf = Tag.getConfigurationFromTag();
+                Configuration conf = SelectedTag.getConfigurationFromTag();
                 saveFileDialog1.Filter = "xml files (*.xml)|*.xml";
                 if (saveFileDialog1.ShowDialog() == DialogResult.OK)
                 {
                     using (Stream stream = saveFileDialog1.OpenFile())
-                        Tag.SerializeConf(stream, conf);
+                        SelectedTag.SerializeConf(stream, conf);
                     outputBox.Text = "Configuration saved to " + saveFileDialog1.FileName + ".";
                 }
             });
@@ -177,7 +177,7 @@ namespace DemoSSTS
         {
             Run(delegate
             {
-                SSTS tag = Tag;
+                SSTS tag = SelectedTag;
                 openFileDialog1.Filter = "xml files (*.xml)|*.xml";
                 if (openFileDialog1.ShowDialog() == DialogResult.OK)
                 {
@@ -192,7 +192,7 @@ namespace DemoSSTS
 
         private void chartButton_Click(object sender, EventArgs e)
         {
-            Run(delegate { new HistogramsTempTime(Tag, chartButton).Show(); });
+            Run(delegate { new HistogramsTempTime(SelectedTag, chartButton).Show(); });
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)
