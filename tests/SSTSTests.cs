@@ -227,6 +227,8 @@ namespace Tests
 
             Assert.Equal(30, points.Count);
             Assert.Equal(new[] { -2.0, -1.5, -1.0, 0.5, 2.0 }, points.Take(5).Select(p => p.Y));
+            // Shipping 08:00, plus the 1800 s start delay once, plus the first 1800 s interval.
+            Assert.Equal(new DateTime(2026, 11, 20, 9, 0, 0), new XDate(points[0].X).DateTime);
             // Samples up to 0 °C come every 1800 s, up to 10 °C every 900 s.
             Assert.Equal(new[] { 1800.0, 1800, 900, 900 }, Enumerable.Range(1, 4).Select(i => Math.Round((new XDate(points[i].X).DateTime - new XDate(points[i - 1].X).DateTime).TotalSeconds)));
         }

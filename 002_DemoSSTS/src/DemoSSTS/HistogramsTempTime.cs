@@ -104,10 +104,8 @@ namespace DemoSSTS
                     double time = 0;
                     DateTime timeInstant = new DateTime();
 
-                    // With the start delay enabled, the first sample is counted from the shipping
-                    // date plus the delay, not from the shipping date itself.
-                    if (TheSSTS.IsStartDelayEnable())
-                        shippingDate = shippingDate.AddSeconds(TheSSTS.getSamplingDelay());
+                    // getShippingDate already holds the start delay when it is enabled, so the
+                    // first sample is counted from the shipping date plus the delay.
 
                     for (int i = 0; i < samplef.Length; i++)
                     {
