@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -112,6 +113,34 @@ namespace Tests
 
             Assert.Equal(new byte[] { 2, 2 }, two.Result);
             Assert.Equal(new byte[] { 4, 4, 4, 4 }, four.Result);
+        }
+
+        [Fact]
+        public void ARepeatedReplyLeavesTheLinkWorking()
+        {
+            Task<byte[]> two = ReadTag(2);
+            byte[] replies = Reply(Request());
+            replies = replies.Concat(replies).ToArray();
+            stream.Write(replies, 0, replies.Length);
+            Assert.True(two.Wait(5000));
+
+            Task<byte[]> four = ReadTag(4);
+            byte[] reply = Reply(Request());
+            stream.Write(reply, 0, reply.Length);
+
+            Assert.True(four.Wait(5000));
+            Assert.Equal(new byte[] { 4, 4, 4, 4 }, four.Result);
+        }
+
+        [Fact]
+        public void AReaderThatClosesTheLinkLeavesNoReadSpinning()
+        {
+            device.Close();
+            Thread.Sleep(500);
+            TimeSpan before = Process.GetCurrentProcess().TotalProcessorTime;
+            Thread.Sleep(1000);
+
+            Assert.InRange((Process.GetCurrentProcess().TotalProcessorTime - before).TotalMilliseconds, 0, 500);
         }
     }
 }

@@ -119,11 +119,14 @@ namespace Tests
         }
 
         [Fact]
-        public void AMissingSerialPortIsRefused()
+        public void AMissingSerialPortOrAnUnreachableHostIsRefused()
         {
             using (CAENRFIDReader serial = new CAENRFIDReader())
                 Assert.Equal("RFID Error:  Error while opening RS232 Port",
                              Assert.Throws<CAENRFIDException>(() => serial.Connect(CAENRFIDPort.CAENRFID_RS232, "/nonexistent:115200:N:8:1")).Message);
+            using (CAENRFIDReader tcp = new CAENRFIDReader())
+                Assert.Equal("RFID Error:  Communication Error",
+                             Assert.Throws<CAENRFIDException>(() => tcp.Connect(CAENRFIDPort.CAENRFID_TCP, "127.0.0.3")).Message);
         }
     }
 }

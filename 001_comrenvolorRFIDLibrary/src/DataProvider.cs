@@ -37,8 +37,8 @@ namespace com.renvolor.RFIDLibrary
             }
 
             /// <summary>
-            /// Connection failures differ by transport. A TCP failure returns quietly and leaves
-            /// m_is_connected false, while a serial failure throws CAENRFIDException.
+            /// A connection failure throws CAENRFIDException on either transport, and leaves
+            /// m_is_connected false.
             /// </summary>
             public void Connect(CAENRFIDPort connection_type, String address)
             {
@@ -74,7 +74,7 @@ namespace com.renvolor.RFIDLibrary
                                 m_tcp_stream.Close();
                             }
                             catch (Exception ex) { };
-                            return;
+                            throw new CAENRFIDException("@ Communication Error");
                         }
 
                         break;
@@ -170,15 +170,15 @@ namespace com.renvolor.RFIDLibrary
                                 databit = System.Convert.ToInt32(sections[3]);
 
                                 // Stop bits are compared as doubles, so "1", "1.0" and "1.5" all
-                                // match. double.Parse uses the current culture, so "1.5" may fail
-                                // to parse where the decimal separator is a comma.
-                                if (double.Parse(sections[4]) == 1.0)
+                                // match. They are parsed with the invariant culture, so "1.5" reads
+                                // the same whatever the system's decimal separator.
+                                if (double.Parse(sections[4], System.Globalization.CultureInfo.InvariantCulture) == 1.0)
                                     stopbits = StopBits.One;
 
-                                if (double.Parse(sections[4]) == 1.5)
+                                if (double.Parse(sections[4], System.Globalization.CultureInfo.InvariantCulture) == 1.5)
                                     stopbits = StopBits.OnePointFive;
 
-                                if (double.Parse(sections[4]) == 2.0)
+                                if (double.Parse(sections[4], System.Globalization.CultureInfo.InvariantCulture) == 2.0)
                                     stopbits = StopBits.Two;
 
                                 break;
@@ -518,9 +518,9 @@ namespace com.renvolor.RFIDLibrary
                             Queue avp_queue = new Queue();
                             avp_queue.Enqueue(tmp_ByteBuffer);
 
-                            // Add throws if the same pid is already queued. This runs under the
-                            // receive path, which has no catch for it.
-                            PacketCache.Add((int)pid, avp_queue);
+                            // A packet for a pid that is already queued replaces the one queued,
+                            // so the receive path never throws here.
+                            PacketCache[(int)pid] = avp_queue;
 
                             new_pos += len;
                         }
@@ -653,9 +653,15 @@ namespace com.renvolor.RFIDLibrary
                 {
                     try
                     {
-                        // A return of 0 means the peer closed the connection. The zero-length
-                        // append is harmless, and reading continues.
+                        // A return of 0 means the peer closed the connection, so the loop
+                        // stops there and posts no further read.
                         bytes_read = state.m_tcp_stream.EndRead(ar);
+
+                        if (bytes_read == 0)
+                        {
+                            toContinue = false;
+                            return;
+                        }
 
                         state.m_rx_mutex.WaitOne();    //lock
 

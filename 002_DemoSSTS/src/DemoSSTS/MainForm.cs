@@ -78,8 +78,8 @@ namespace DemoSSTS
                 if (reader != null)
                     reader.Dispose();
                 reader = new CAENRFIDReader();
-                reader.Connect((CAENRFIDPort)Enum.Parse(typeof(CAENRFIDPort), portBox.Text), addressBox.Text);
                 readerInfoLabel.Text = "Not connected";
+                reader.Connect((CAENRFIDPort)Enum.Parse(typeof(CAENRFIDPort), portBox.Text), addressBox.Text);
                 CAENRFIDReaderInfo info = reader.GetReaderInfo();
                 readerInfoLabel.Text = "Model: " + info.GetModel() + "   Serial number: " + info.GetSerialNumber();
             });
