@@ -82,7 +82,7 @@ namespace com.renvolor.RFIDLibrary
 			TagLength=length;
 			TReadPoint=ReadPoint;
 			TagID=(byte[])Id.Clone();
-			TID=(byte[])tTID.Clone();
+			TID=(tTID == null) ? null : (byte[])tTID.Clone();
 			// XPC is only set by this constructor; every other one leaves GetXPC returning null.
 			XPC=(byte[])tXPC.Clone();
 			proto=type;

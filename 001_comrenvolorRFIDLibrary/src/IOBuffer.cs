@@ -39,7 +39,7 @@ namespace com.renvolor.RFIDLibrary
                 short rssi_value = (short)0;
                 short tidlen = (short)0;
 
-                byte[] data = new byte[2];
+                byte[] data = null;
                 byte[] userdata = new byte[4];
 
                 bool finish = false;
@@ -350,8 +350,8 @@ namespace com.renvolor.RFIDLibrary
                         case 11:
                             try
                             {
-                                // The extra data is always read as exactly 4 bytes. data still
-                                // holds the 2-byte placeholder unless a TID was read.
+                                // The extra data is always read as exactly 4 bytes. data stays null
+                                // unless a TID was read, so the tag then has no TID.
                                 userdata = getDataAVP(124, 4);
                                 tag = new CAENRFIDTag(epcdata, protocol, (short)epcdata.Length, LSource, reader_ant_name, rssi_value, data, tagSeenTime, userdata);
                                 parsing_case = 0;
@@ -531,10 +531,12 @@ namespace com.renvolor.RFIDLibrary
                                 }
                                 else
                                 {
-                                    // Because the tag is added and parsing_case is then set to 0,
-                                    // the TID step at case 9 never runs from this branch.
+                                    // With TID the tag is added by the TID step at case 9.
                                     if (TID == true)
+                                    {
                                         parsing_case = 9;
+                                        break;
+                                    }
 
                                     tag = new CAENRFIDTag(data, protocol, (short)data.Length, LSource, reader_ant_name, (short)0, tagSeenTime);
                                     ret.Add(tag);
@@ -555,14 +557,16 @@ namespace com.renvolor.RFIDLibrary
                             try
                             {
                                 rssi_value = getShortAVP(122);
+
+                                // With TID the tag is added by the TID step at case 9.
+                                if (TID == true)
+                                {
+                                    parsing_case = 9;
+                                    break;
+                                }
+
                                 tag = new CAENRFIDTag(data, protocol, (short)data.Length, LSource, reader_ant_name, rssi_value, tagSeenTime);
                                 ret.Add(tag);
-
-                                // This assignment is overwritten on the next line, so RSSI and TID
-                                // are never read together on this path.
-                                if (TID == true)
-                                    parsing_case = 9;
-
                                 parsing_case = 0;
                             }
                             catch
@@ -578,8 +582,7 @@ namespace com.renvolor.RFIDLibrary
 
                                 if (tidlen == 0)
                                 {
-                                    // A TID length of 0 here adds the tag, so it can be listed
-                                    // alongside an entry added earlier without a TID.
+                                    // A TID length of 0 here adds the tag without a TID.
                                     tag = new CAENRFIDTag(data, protocol, (short)data.Length, LSource, reader_ant_name, rssi_value, tagSeenTime);
                                     ret.Add(tag);
                                     parsing_case = 0;
