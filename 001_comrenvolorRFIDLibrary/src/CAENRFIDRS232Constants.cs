@@ -5,13 +5,12 @@ namespace com.renvolor.RFIDLibrary
 		//Parities
 		CAENRS232_Parity_None = 0x00,
 		/// <summary>
-		/// Parity and flow-control values overlap. XonXoff and None are both 0x02, so the two
-		/// cannot be told apart by value.
+		/// Parity and flow-control values share one range: each group counts up from 0x00.
 		/// </summary>
 		CAENRS232_Parity_Odd = 0x01,
 		CAENRS232_Parity_Even = 0x02,
 		//Flow Controls
-		CAENRFID_RS232_FlowControl_XonXoff = 0x02,
+		CAENRFID_RS232_FlowControl_XonXoff = 0x00,
 		CAENRFID_RS232_FlowControl_Hardware = 0x01,
 		CAENRFID_RS232_FlowControl_None = 0x02
 	}
