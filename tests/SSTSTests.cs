@@ -172,9 +172,11 @@ namespace Tests
             Assert.Contains("<SamplingInterval>900</SamplingInterval>", before);
             Assert.Contains("<EnableStartStopButton>true</EnableStartStopButton>", before);
 
-            stopped.setConfigurationToTag(Parse(stopped, before.Replace("<ShelfQ10>2.5<", "<ShelfQ10>3.5<")));
+            // A start delay above 32767 s is read back as the same unsigned value.
+            string changed = before.Replace("<ShelfQ10>2.5<", "<ShelfQ10>3.5<").Replace("<StartDelay>1800<", "<StartDelay>40000<");
+            stopped.setConfigurationToTag(Parse(stopped, changed));
 
-            Assert.Equal(before.Replace("<ShelfQ10>2.5<", "<ShelfQ10>3.5<"), Xml(stopped, stopped.getConfigurationFromTag()));
+            Assert.Equal(changed, Xml(stopped, stopped.getConfigurationFromTag()));
             stopped.setConfigurationToTag(Parse(stopped, before));
             Assert.Equal(control, reader.GetSource("Source_0").ReadTagData_EPC_C1G2(tags[1], 3, 0x14, 2));
         }

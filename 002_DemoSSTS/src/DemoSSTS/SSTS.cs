@@ -704,10 +704,9 @@ namespace DemoSSTS
                 end = DateTime.Now;
                 elapsed = end.Subtract(start);
 
-                // elapsed.Seconds is only the 0..59 component, so transfers over a minute show the
-                // wrong total.
+                // The whole seconds of the transfer, then its milliseconds as three digits.
                 MessageBox.Show("Data downloaded: " + samples + "samples(included each timestamp) in "
-                                + elapsed.Seconds + "," + elapsed.Milliseconds + " seconds.", "Information"
+                                + (int)elapsed.TotalSeconds + "," + elapsed.Milliseconds.ToString("000") + " seconds.", "Information"
                                 , MessageBoxButtons.OK, MessageBoxIcon.Information);
 
 
@@ -775,7 +774,7 @@ namespace DemoSSTS
                 elapsed = end.Subtract(start);
 
                 MessageBox.Show("Data downloaded: " + samples + "samples(without timestamping) in "
-                                + elapsed.Seconds + "," + elapsed.Milliseconds + " seconds.", "Information"
+                                + (int)elapsed.TotalSeconds + "," + elapsed.Milliseconds.ToString("000") + " seconds.", "Information"
                                 , MessageBoxButtons.OK, MessageBoxIcon.Information);
                 
                 for (int i = 0; i < samples; i++)
@@ -1674,7 +1673,7 @@ namespace DemoSSTS
                                                           RegisterMemBank, SamplingDelayAddress, 2);
                     result = (ushort)(data[0] << 8 | data[1]);
                     tempResult = result;
-                    ((ConfigurationGeneralConf)HistoConf.Items[0]).StartDelay = ((short)result).ToString();
+                    ((ConfigurationGeneralConf)HistoConf.Items[0]).StartDelay = result.ToString();
                     break;
                 case GeneralParam.SAMPLING_DELAY_ENABLE:
 
@@ -2759,7 +2758,7 @@ namespace DemoSSTS
                 byte[] converted1 = null;
                 byte[] converted2 = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                 RegisterMemBank, ControlRegisterAddress, 2);
-                short sampleDelay = 0;
+                ushort sampleDelay = 0;
                 byte[] converted_interm = new byte[4];
                 // Tag low-word-first order becomes big-endian for the decoder.
                 converted_interm[0] = converted[2];
@@ -2772,8 +2771,8 @@ namespace DemoSSTS
                 {
                     converted1 = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                      RegisterMemBank, SamplingDelayAddress, 2);
-                    // Read as signed, so a delay above 32767 moves the date backwards.
-                    sampleDelay = (short)(converted1[0] << 8 | converted1[1]);//LSB/MSB
+                    // Read as unsigned, as SetGeneralParam writes it.
+                    sampleDelay = (ushort)(converted1[0] << 8 | converted1[1]);//LSB/MSB
                 }
                 iData = iData.AddSeconds(sampleDelay);
                 return iData;
