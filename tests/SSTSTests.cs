@@ -59,6 +59,9 @@ namespace Tests
                             box.Close();
                             closed++;
                         }
+                        // A file dialog is answered with the file name already set on it.
+                        foreach (Button save in Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<Button>()).Where(b => b.Text.Replace("&", "") == "Save").ToList())
+                            save.PerformClick();
                     };
                     timer.Start();
                     try { job(); }
@@ -233,6 +236,46 @@ namespace Tests
             Assert.Equal(new DateTime(2026, 11, 20, 9, 0, 0), new XDate(points[0].X).DateTime);
             // Samples up to 0 °C come every 1800 s, up to 10 °C every 900 s.
             Assert.Equal(new[] { 1800.0, 1800, 900, 900 }, Enumerable.Range(1, 4).Select(i => Math.Round((new XDate(points[i].X).DateTime - new XDate(points[i - 1].X).DateTime).TotalSeconds)));
+        }
+
+        [Fact]
+        public void ChartReadsTheLimitsAgainWhenTheFirstReadFails()
+        {
+            int messages = WithMessageBoxesClosed(() =>
+            {
+                reader.Disconnect();
+                using (HistogramsTempTime chart = new HistogramsTempTime(stopped, new Button()))
+                {
+                    reader.Connect(CAENRFIDPort.CAENRFID_TCP, "127.0.0.1");
+                    chart.Show();
+                    Assert.Equal(3, chart.Controls.OfType<ZedGraphControl>().Single().GraphPane.GraphObjList.OfType<BoxObj>().Count());
+                    chart.Close();
+                }
+            });
+
+            // The failed read at opening, then the download's message.
+            Assert.Equal(2, messages);
+        }
+
+        [Fact]
+        public void DumpWritesTheChartedTimesOnA24HourClock()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            WithMessageBoxesClosed(() =>
+            {
+                using (HistogramsTempTime chart = new HistogramsTempTime(logging, new Button()))
+                {
+                    chart.Show();
+                    ((SaveFileDialog)typeof(HistogramsTempTime).GetField("saveFileDialog1", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(chart)).FileName = file;
+                    chart.Controls.OfType<Button>().Single(b => b.Text == "Dump").PerformClick();
+                    chart.Close();
+                }
+            });
+
+            string[] lines = File.ReadAllLines(file);
+            File.Delete(file);
+            Assert.Equal(26, lines.Length);
+            Assert.Equal("12/01/2026 13.00.00\t4", lines[17]);
         }
 
         [Fact]

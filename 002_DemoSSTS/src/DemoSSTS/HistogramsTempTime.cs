@@ -44,8 +44,8 @@ namespace DemoSSTS
             ParentFormButton.Enabled = false;
             try
             {
-                // The high limits are read once here. Refresh reuses them and does not read them
-                // again.
+                // The high limits are read here. If this read fails, the next Draw (Refresh) reads
+                // them again.
                 this.hls = TheSSTS.getHighLimits();
             }
             catch (Exception e)
@@ -79,6 +79,9 @@ namespace DemoSSTS
 
             try
             {
+                if (hls == null)
+                    hls = TheSSTS.getHighLimits();
+
                 if (TheSSTS.isDataStampStored())
                 {
                     samplets = TheSSTS.getMemorySampleTime();
@@ -161,7 +164,7 @@ namespace DemoSSTS
                         // chart whatever the time range; Y is in degrees on the temperature scale.
                         obj.Location.CoordinateFrame = CoordType.XChartFractionYScale;
 
-                        LineObj tbArrow = new LineObj(Color.Red, 0, Math.Round(hls[i], 1), (float)myPane.XAxis.Scale.Max, Math.Round(hls[i], 1));
+                        LineObj tbArrow = new LineObj(Color.Red, 0, Math.Round(hls[i], 1), 1, Math.Round(hls[i], 1));
                         tbArrow.IsClippedToChartRect = true;
                         tbArrow.ZOrder = ZOrder.E_BehindCurves;
                         tbArrow.Line.Style = DashStyle.DashDot;
@@ -182,7 +185,7 @@ namespace DemoSSTS
                         obj.IsClippedToChartRect = true;
                         obj.Location.CoordinateFrame = CoordType.XChartFractionYScale;
 
-                        LineObj tbArrow = new LineObj(Color.Red, 0, Math.Round(hls[i], 1), (float)myPane.XAxis.Scale.Max, Math.Round(hls[i], 1));
+                        LineObj tbArrow = new LineObj(Color.Red, 0, Math.Round(hls[i], 1), 1, Math.Round(hls[i], 1));
                         tbArrow.IsClippedToChartRect = true;
                         tbArrow.ZOrder = ZOrder.E_BehindCurves;
                         tbArrow.Line.Style = DashStyle.DashDot;
@@ -215,7 +218,8 @@ namespace DemoSSTS
                 Rectangle rect = zgc2.DisplayRectangle;
                 // The pane is laid out to the control's current size before the axes are
                 // recalculated.
-                myPane.ReSize(zgc2.CreateGraphics(), new RectangleF(rect.Location, new SizeF(rect.Size.Width, rect.Size.Height)));
+                using (Graphics g = zgc2.CreateGraphics())
+                    myPane.ReSize(g, new RectangleF(rect.Location, new SizeF(rect.Size.Width, rect.Size.Height)));
 
                 DateTime shipDate = TheSSTS.getShippingDate();
                 DateTime stopDate = TheSSTS.getStopDate();
@@ -249,32 +253,38 @@ namespace DemoSSTS
                 if ((myStream = saveFileDialog1.OpenFile()) != null)
                 {
                     StreamWriter stream = new StreamWriter(myStream);
-
-                    // The dump writes the arrays filled by the last Draw, so its content matches
-                    // what was last drawn.
-                    if (TheSSTS.isDataStampStored())
+                    try
                     {
-                        stream.WriteLine("              Easy2Log Temperature Dump (" + DateTime.Today.ToShortDateString() + ")");
-                        stream.WriteLine("");
-                        for (int i = 0; i < samplets.Length; i++)
+                        // The dump writes the arrays filled by the last Draw, so its content matches
+                        // what was last drawn.
+                        if (TheSSTS.isDataStampStored())
                         {
-                            // This uses a month-first, 12-hour format, unlike the day-first
-                            // 24-hour format on the chart.
-                            stream.WriteLine(samplets[i].timestamp.ToString("MM/dd/yyyy hh.mm.ss") + "\t" + samplets[i].temperature.ToString());
+                            stream.WriteLine("              Easy2Log Temperature Dump (" + DateTime.Today.ToShortDateString() + ")");
+                            stream.WriteLine("");
+                            for (int i = 0; i < samplets.Length; i++)
+                            {
+                                // This uses a month-first 24-hour format, unlike the day-first
+                                // format on the chart.
+                                stream.WriteLine(samplets[i].timestamp.ToString("MM/dd/yyyy HH.mm.ss") + "\t" + samplets[i].temperature.ToString());
+                            }
+                        }
+                        else
+                        {
+                            stream.WriteLine("              Easy2Log Temperature Dump (" + DateTime.Today.ToShortDateString() + ")");
+                            stream.WriteLine("");
+                            for (int i = 0; i < samplef.Length; i++)
+                            {
+                                stream.WriteLine(samplefts[i].ToString("MM/dd/yyyy HH.mm.ss") + "\t" + samplef[i].ToString());
+                            }
                         }
                     }
-                    else
+                    finally
                     {
-                        stream.WriteLine("              Easy2Log Temperature Dump (" + DateTime.Today.ToShortDateString() + ")");
-                        stream.WriteLine("");
-                        for (int i = 0; i < samplef.Length; i++)
-                        {
-                            stream.WriteLine(samplefts[i].ToString("MM/dd/yyyy hh.mm.ss") + "\t" + samplef[i].ToString());
-                        }
+                        // Closing the writer flushes the buffered lines to the file. The finally
+                        // closes the file even when writing fails.
+                        stream.Close();
+                        myStream.Close();
                     }
-                    // Closing the writer flushes the buffered lines to the file.
-                    stream.Close();
-                    myStream.Close();
                 }
             }
         }
