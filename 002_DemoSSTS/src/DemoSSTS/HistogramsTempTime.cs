@@ -280,8 +280,8 @@ namespace DemoSSTS
                     }
                     finally
                     {
-                        // Closing the writer flushes the buffered lines to the file. The finally
-                        // closes the file even when writing fails.
+                        // Closing the writer flushes the buffered lines to the file.
+                        // The finally closes it even when writing fails.
                         stream.Close();
                         myStream.Close();
                     }
