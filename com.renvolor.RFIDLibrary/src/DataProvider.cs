@@ -200,7 +200,7 @@ namespace com.renvolor.RFIDLibrary
                             m_serial_port.DataReceived += new SerialDataReceivedEventHandler(OnSerialDataReceived);
                             m_serial_port.Open();
                             // A threshold of 1 raises DataReceived for every byte, so partial
-                            // packets reach UpdateRowBuffer and are reassembled there.
+                            // packets reach UpdateRawBuffer and are reassembled there.
                             m_serial_port.ReceivedBytesThreshold = 1;
                             
                             // Old bytes in the driver, and any partial packet kept from an earlier
@@ -210,7 +210,7 @@ namespace com.renvolor.RFIDLibrary
                             // The raw buffer is shared with the receive path, so it is only
                             // touched while holding gb_rx_mutex.
                             gb_rx_mutex.WaitOne();
-                            global_rx_rowbuffer = null;
+                            global_rx_rawbuffer = null;
                             gb_rx_mutex.ReleaseMutex();
 
                         }
@@ -365,7 +365,7 @@ namespace com.renvolor.RFIDLibrary
 
             Dictionary<int, Queue> PacketCache = new Dictionary<int, Queue>(); //protocol id, byte buffer queue
 
-            Byte[] global_rx_rowbuffer = null;
+            Byte[] global_rx_rawbuffer = null;
             ByteBuffer tmp_ByteBuffer;
             Mutex gb_rx_mutex = new Mutex();
 
@@ -382,7 +382,7 @@ namespace com.renvolor.RFIDLibrary
                 {
                     m_rx_mutex.WaitOne();
                     
-                    bool ret_var = PacketCache.TryGetValue((int)pid, out avp_queue);
+                    bool ret_var = PacketCache.TryGetValue(pid, out avp_queue);
                     
                     if (ret_var)            //pid found
                     {
@@ -391,9 +391,9 @@ namespace com.renvolor.RFIDLibrary
 
                         //Remove the pid from cache if empty
                         if (avp_queue.Count == 0)
-                            PacketCache.Remove((int)pid);
+                            PacketCache.Remove(pid);
                         else
-                            PacketCache[(int)pid] = avp_queue;
+                            PacketCache[pid] = avp_queue;
                     }
                 }
                 catch
@@ -411,7 +411,7 @@ namespace com.renvolor.RFIDLibrary
             internal void clearGBuffer()
             {
                 gb_rx_mutex.WaitOne();
-                global_rx_rowbuffer = null;
+                global_rx_rawbuffer = null;
                 gb_rx_mutex.ReleaseMutex();
             }
 
@@ -419,17 +419,17 @@ namespace com.renvolor.RFIDLibrary
             /// Appends new bytes to any leftover partial data and then reframes everything. For
             /// example, 4 leftover bytes plus 20 new ones give a 24-byte buffer to parse.
             /// </summary>
-            private void UpdateRowBuffer(Byte[] rx_data, int rx_data_len)
+            private void UpdateRawBuffer(Byte[] rx_data, int rx_data_len)
             {
                 int old_len;
                 int index=0;
 
                 gb_rx_mutex.WaitOne();
 
-                if (global_rx_rowbuffer == null)
+                if (global_rx_rawbuffer == null)
                     old_len = 0;
                 else
-                    old_len = global_rx_rowbuffer.Length;
+                    old_len = global_rx_rawbuffer.Length;
 
                 int new_len = old_len + rx_data_len;
 
@@ -439,14 +439,14 @@ namespace com.renvolor.RFIDLibrary
                 // old_len is 0 and new_len equals rx_data_len.
                 if (new_len != rx_data_len)
                 {
-                    Array.Copy(global_rx_rowbuffer, tmp_buffer, global_rx_rowbuffer.Length);
-                    index = global_rx_rowbuffer.Length;
+                    Array.Copy(global_rx_rawbuffer, tmp_buffer, global_rx_rawbuffer.Length);
+                    index = global_rx_rawbuffer.Length;
                 }
 
                 Array.Copy(rx_data, 0, tmp_buffer, index, rx_data_len);
 
-                global_rx_rowbuffer = new byte[tmp_buffer.Length];
-                Array.Copy(tmp_buffer, global_rx_rowbuffer, tmp_buffer.Length);
+                global_rx_rawbuffer = new byte[tmp_buffer.Length];
+                Array.Copy(tmp_buffer, global_rx_rawbuffer, tmp_buffer.Length);
 
                 // Runs while gb_rx_mutex is held, so framing never sees a half-appended buffer.
                 UpdateCache();
@@ -468,16 +468,16 @@ namespace com.renvolor.RFIDLibrary
                 // flag            2 bytes
                 // status          2 bytes
 
-                while ((new_pos + 6) < global_rx_rowbuffer.Length) //1 msg is 10 bytes at least, 6 correspond to the first 3 fields (cookie bytes, pid bytes, flag bytes and length bytes)!
+                while ((new_pos + 6) < global_rx_rawbuffer.Length) //1 msg is 10 bytes at least, 6 correspond to the first 3 fields (cookie bytes, pid bytes, flag bytes and length bytes)!
                 {
                     // A frame starting 0x00 0x01 with a zero flag field is a standard header. Its
                     // length is read at HEADER_SIZE-2 bytes from the frame start.
-                    if (global_rx_rowbuffer[new_pos] == 0x0 && global_rx_rowbuffer[new_pos + 1] == 0x1 && (global_rx_rowbuffer[new_pos + 4] == 0x00 && global_rx_rowbuffer[new_pos + 5] == 0x00))
+                    if (global_rx_rawbuffer[new_pos] == 0x0 && global_rx_rawbuffer[new_pos + 1] == 0x1 && (global_rx_rawbuffer[new_pos + 4] == 0x00 && global_rx_rawbuffer[new_pos + 5] == 0x00))
                     {
 
-                        if ((new_pos + HEADER_SIZE) < global_rx_rowbuffer.Length)
+                        if ((new_pos + HEADER_SIZE) < global_rx_rawbuffer.Length)
                         {
-                            tmp_ByteBuffer = ByteBuffer.wrap(global_rx_rowbuffer);
+                            tmp_ByteBuffer = ByteBuffer.wrap(global_rx_rawbuffer);
                             tmp_ByteBuffer.position(new_pos + HEADER_SIZE - 2);
                             len = tmp_ByteBuffer.getShort();
                             
@@ -495,21 +495,21 @@ namespace com.renvolor.RFIDLibrary
 
                             // The frame is not complete yet. The partial tail is kept at the front
                             // of the buffer and parsing stops until more bytes arrive.
-                            if (len > (global_rx_rowbuffer.Length - new_pos))
+                            if (len > (global_rx_rawbuffer.Length - new_pos))
                             {
                                 if (new_pos != 0)
                                 {
-                                    Byte[] rem_array = new Byte[global_rx_rowbuffer.Length - new_pos];
-                                    Array.Copy(global_rx_rowbuffer, new_pos, rem_array, 0, global_rx_rowbuffer.Length - new_pos);
-                                    global_rx_rowbuffer = new byte[rem_array.Length];
-                                    Array.Copy(rem_array, 0, global_rx_rowbuffer, 0, rem_array.Length);
+                                    Byte[] rem_array = new Byte[global_rx_rawbuffer.Length - new_pos];
+                                    Array.Copy(global_rx_rawbuffer, new_pos, rem_array, 0, global_rx_rawbuffer.Length - new_pos);
+                                    global_rx_rawbuffer = new byte[rem_array.Length];
+                                    Array.Copy(rem_array, 0, global_rx_rawbuffer, 0, rem_array.Length);
                                 }
 
                                 return;
                             }
 
                             Byte[] buffer = new byte[len];
-                            Array.Copy(global_rx_rowbuffer, new_pos, buffer, 0, len);
+                            Array.Copy(global_rx_rawbuffer, new_pos, buffer, 0, len);
 
                             tmp_ByteBuffer = ByteBuffer.wrap(buffer);
                             tmp_ByteBuffer.position(2);
@@ -520,7 +520,7 @@ namespace com.renvolor.RFIDLibrary
 
                             // A packet for a pid that is already queued replaces the one queued,
                             // so the receive path never throws here.
-                            PacketCache[(int)pid] = avp_queue;
+                            PacketCache[pid] = avp_queue;
 
                             new_pos += len;
                         }
@@ -528,10 +528,10 @@ namespace com.renvolor.RFIDLibrary
                         {
                             if (new_pos != 0)
                             {
-                                Byte[] rem_array = new Byte[global_rx_rowbuffer.Length - new_pos];
-                                Array.Copy(global_rx_rowbuffer, new_pos, rem_array, 0, global_rx_rowbuffer.Length - new_pos);
-                                global_rx_rowbuffer = new byte[rem_array.Length];
-                                Array.Copy(rem_array, 0, global_rx_rowbuffer, 0, rem_array.Length);
+                                Byte[] rem_array = new Byte[global_rx_rawbuffer.Length - new_pos];
+                                Array.Copy(global_rx_rawbuffer, new_pos, rem_array, 0, global_rx_rawbuffer.Length - new_pos);
+                                global_rx_rawbuffer = new byte[rem_array.Length];
+                                Array.Copy(rem_array, 0, global_rx_rawbuffer, 0, rem_array.Length);
                             }
 
                             return;
@@ -540,7 +540,7 @@ namespace com.renvolor.RFIDLibrary
                     else
                     {
                         //calcolo la len
-                        tmp_ByteBuffer = ByteBuffer.wrap(global_rx_rowbuffer);
+                        tmp_ByteBuffer = ByteBuffer.wrap(global_rx_rawbuffer);
                         tmp_ByteBuffer.position(new_pos);
                         short cookie = tmp_ByteBuffer.getShort();
                         len = tmp_ByteBuffer.getShort();
@@ -549,21 +549,21 @@ namespace com.renvolor.RFIDLibrary
                         // skips one byte.
                         if ((cookie == 0) && (len >= 6))
                         {
-                            if (len > (global_rx_rowbuffer.Length - new_pos))
+                            if (len > (global_rx_rawbuffer.Length - new_pos))
                             {
                                 if (new_pos != 0)
                                 {
-                                    Byte[] rem_array = new Byte[global_rx_rowbuffer.Length - new_pos];
-                                    Array.Copy(global_rx_rowbuffer, new_pos, rem_array, 0, global_rx_rowbuffer.Length - new_pos);
-                                    global_rx_rowbuffer = new byte[rem_array.Length];
-                                    Array.Copy(rem_array, 0, global_rx_rowbuffer, 0, rem_array.Length);
+                                    Byte[] rem_array = new Byte[global_rx_rawbuffer.Length - new_pos];
+                                    Array.Copy(global_rx_rawbuffer, new_pos, rem_array, 0, global_rx_rawbuffer.Length - new_pos);
+                                    global_rx_rawbuffer = new byte[rem_array.Length];
+                                    Array.Copy(rem_array, 0, global_rx_rawbuffer, 0, rem_array.Length);
                                 }
 
                                 return;
                             }
 
                             Byte[] buffer = new byte[len];
-                            Array.Copy(global_rx_rowbuffer, new_pos, buffer, 0, len);
+                            Array.Copy(global_rx_rawbuffer, new_pos, buffer, 0, len);
 
                             tmp_ByteBuffer = ByteBuffer.wrap(buffer);
                             // These reads move the position past three shorts, but the buffer is
@@ -576,19 +576,19 @@ namespace com.renvolor.RFIDLibrary
                             //... and save it in cache using WPID as identifier
                             pid = InventoryWPID;
                             Queue avp_queue;
-                            bool ret_var = PacketCache.TryGetValue((int)pid, out avp_queue);
+                            bool ret_var = PacketCache.TryGetValue(pid, out avp_queue);
 
                             if (ret_var == false)           //pid not found
                             {
                                 avp_queue = new Queue();
                                 avp_queue.Enqueue(tmp_ByteBuffer);
-                                PacketCache.Add((int)pid, avp_queue);
+                                PacketCache.Add(pid, avp_queue);
                             }
                             else
                             {
                                 //Get the queue, enqueue the AVP and save it
                                 avp_queue.Enqueue(tmp_ByteBuffer);
-                                PacketCache[(int)pid] = avp_queue;
+                                PacketCache[pid] = avp_queue;
                             }
 
                             new_pos += len;
@@ -602,10 +602,10 @@ namespace com.renvolor.RFIDLibrary
                 // the next call.
                 if (new_pos != 0)
                 {
-                    Byte[] rem_array = new Byte[global_rx_rowbuffer.Length - new_pos];
-                    Array.Copy(global_rx_rowbuffer, new_pos, rem_array, 0, global_rx_rowbuffer.Length - new_pos);
-                    global_rx_rowbuffer = new byte[rem_array.Length];
-                    Array.Copy(rem_array, 0, global_rx_rowbuffer, 0, rem_array.Length);
+                    Byte[] rem_array = new Byte[global_rx_rawbuffer.Length - new_pos];
+                    Array.Copy(global_rx_rawbuffer, new_pos, rem_array, 0, global_rx_rawbuffer.Length - new_pos);
+                    global_rx_rawbuffer = new byte[rem_array.Length];
+                    Array.Copy(rem_array, 0, global_rx_rawbuffer, 0, rem_array.Length);
                 }
             }
 
@@ -626,7 +626,7 @@ namespace com.renvolor.RFIDLibrary
                     {
                         rx_data = new Byte[rx_data_len];
                         m_serial_port.Read(rx_data, 0, rx_data_len);
-                        UpdateRowBuffer(rx_data, rx_data_len);
+                        UpdateRawBuffer(rx_data, rx_data_len);
                     }
 
                 }
@@ -665,7 +665,7 @@ namespace com.renvolor.RFIDLibrary
 
                         state.m_rx_mutex.WaitOne();    //lock
 
-                        state.UpdateRowBuffer(state.m_tcp_read_buffer, bytes_read);
+                        state.UpdateRawBuffer(state.m_tcp_read_buffer, bytes_read);
 
                     }
                     catch (Exception e)
