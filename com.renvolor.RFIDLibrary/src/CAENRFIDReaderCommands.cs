@@ -58,8 +58,8 @@ namespace com.renvolor.RFIDLibrary
 		public CAENRFIDReaderInfo GetReaderInfo()
 		{
 			IOBuffer io = Command(Commands.GETREADERINFO_COMMAND);
-			string model = io.getstringAVP((int)AVPCommands.AVP_READERINFO, MAX_CHAR_DESCRIPTION);
-			return new CAENRFIDReaderInfo(model, io.getstringAVP((int)AVPCommands.AVP_READERINFO, MAX_CHAR_DESCRIPTION));
+			string model = io.getstringAVP(AVPCommands.AVP_READERINFO, MAX_CHAR_DESCRIPTION);
+			return new CAENRFIDReaderInfo(model, io.getstringAVP(AVPCommands.AVP_READERINFO, MAX_CHAR_DESCRIPTION));
 		}
 
 		/// <summary>
@@ -136,7 +136,7 @@ namespace com.renvolor.RFIDLibrary
 		internal byte[] G2ReadTag(CAENRFIDLogicalSource source, CAENRFIDTag tag, short bank, short address, short length, int? password)
 		{
 			IOBuffer io = Command(Commands.G2READTAG_COMMAND, TagAVPs(source, tag, bank, address, length, password, null));
-			return io.getDataAVP((int)AVPCommands.AVP_TAG_VALUE, length);
+			return io.getDataAVP(AVPCommands.AVP_TAG_VALUE, length);
 		}
 
 		internal void G2WriteTag(CAENRFIDLogicalSource source, CAENRFIDTag tag, short bank, short address, short length, byte[] data, int? password)
@@ -171,17 +171,17 @@ namespace com.renvolor.RFIDLibrary
 		/// </summary>
 		internal short CheckSourceInChannel(string channel, string source)
 		{
-			return Command(Commands.CHECKSOURCEINCHANNEL_COMMAND, AVP(AVPCommands.AVP_CHANNEL_NAME, channel), AVP(AVPCommands.AVP_SOURCE_NAME, source)).getShortAVP((int)AVPCommands.AVP_BOOLEAN);
+			return Command(Commands.CHECKSOURCEINCHANNEL_COMMAND, AVP(AVPCommands.AVP_CHANNEL_NAME, channel), AVP(AVPCommands.AVP_SOURCE_NAME, source)).getShortAVP(AVPCommands.AVP_BOOLEAN);
 		}
 
 		internal short CheckTriggerInChannel(string channel, string trigger)
 		{
-			return Command(Commands.CHECKTRIGGERINCHANNEL_COMMAND, AVP(AVPCommands.AVP_CHANNEL_NAME, channel), AVP(AVPCommands.AVP_TRIGGER_NAME, trigger)).getShortAVP((int)AVPCommands.AVP_BOOLEAN);
+			return Command(Commands.CHECKTRIGGERINCHANNEL_COMMAND, AVP(AVPCommands.AVP_CHANNEL_NAME, channel), AVP(AVPCommands.AVP_TRIGGER_NAME, trigger)).getShortAVP(AVPCommands.AVP_BOOLEAN);
 		}
 
 		internal short GetChannelStatus(string channel)
 		{
-			return Command(Commands.GETCHANNELSTATUS_COMMAND, AVP(AVPCommands.AVP_CHANNEL_NAME, channel)).getShortAVP((int)AVPCommands.AVP_BOOLEAN);
+			return Command(Commands.GETCHANNELSTATUS_COMMAND, AVP(AVPCommands.AVP_CHANNEL_NAME, channel)).getShortAVP(AVPCommands.AVP_BOOLEAN);
 		}
 
 		private DataProvider Provider

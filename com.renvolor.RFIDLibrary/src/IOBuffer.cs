@@ -29,15 +29,15 @@ namespace com.renvolor.RFIDLibrary
                 String lsource_name;
                 // Stays as an error string unless a status AVP is reached. So rescod is true only
                 // when the status AVP reports code 0.
-                String ant_name = "@ Communication Error";
+                String status = "@ Communication Error";
                 String reader_ant_name = "";
                 DateTime tagSeenTime = DateTime.Now;
 
                 bool avperror = false;
 
-                short hlen = HEADER_SIZE - 6, epclen = 12;
-                short rssi_value = (short)0;
-                short tidlen = (short)0;
+                short epclen = 12;
+                short rssi_value = 0;
+                short tidlen = 0;
 
                 byte[] data = null;
                 byte[] userdata = new byte[4];
@@ -86,7 +86,7 @@ namespace com.renvolor.RFIDLibrary
                             try
                             {
                                 index = IBuffer.position();
-                                lsource_name = getstringAVP(251, MAX_CHAR_DESCRIPTION);
+                                lsource_name = getstringAVP(AVPCommands.AVP_SOURCE_NAME, MAX_CHAR_DESCRIPTION);
 
                                 // A source name that does not match means the AVP is probably the
                                 // trailing status. The position is rewound so getAVPStatus can
@@ -109,7 +109,7 @@ namespace com.renvolor.RFIDLibrary
                         case 1:
                             try
                             {
-                                reader_ant_name = getstringAVP(34, 5);
+                                reader_ant_name = getstringAVP(AVPCommands.AVP_READPOINT_NAME, 5);
                                 parsing_case = 2;
                             }
                             catch (Exception e)
@@ -121,7 +121,7 @@ namespace com.renvolor.RFIDLibrary
                         case 2:
                             try
                             {
-                                runixsec = getDateAVP(16);
+                                runixsec = getDateAVP(AVPCommands.AVP_TIMESTAMP);
                                 // Builds the time from whole seconds plus the microseconds field
                                 // divided by 1000. For example {1000, 2500000} gives 1000 s plus
                                 // 2500 ms. Integer division drops anything below a millisecond.
@@ -138,7 +138,7 @@ namespace com.renvolor.RFIDLibrary
                         case 4:
                             try
                             {
-                                epclen = getShortAVP(15);
+                                epclen = getShortAVP(AVPCommands.AVP_TAGIDLENGTH);
                                 parsing_case = 5;
                             }
                             catch (Exception e)
@@ -150,7 +150,7 @@ namespace com.renvolor.RFIDLibrary
                         case 3:
                             try
                             {
-                                Proto proto = (Proto)getShortAVP(18);
+                                Proto proto = (Proto)getShortAVP(AVPCommands.AVP_TAGTYPE);
 
                                 // A protocol code not listed here leaves protocol at its previous
                                 // value, which starts as multiprotocol.
@@ -194,7 +194,7 @@ namespace com.renvolor.RFIDLibrary
                             {
 
                                 index = IBuffer.position();
-                                epcdata = getDataAVP(17, epclen);
+                                epcdata = getDataAVP(AVPCommands.AVP_TAGID, epclen);
                                 
                                 // The optional fields are read in a fixed order: RSSI first, then
                                 // TID, then extra data. Each stage passes control to the next flag
@@ -217,7 +217,7 @@ namespace com.renvolor.RFIDLibrary
                                     break;
                                 }
 
-                                tag = new CAENRFIDTag(epcdata, protocol, (short)epcdata.Length, LSource, reader_ant_name, (short)0, tagSeenTime);
+                                tag = new CAENRFIDTag(epcdata, protocol, (short)epcdata.Length, LSource, reader_ant_name, 0, tagSeenTime);
                                 
                                 parsing_case = 0;
                             }
@@ -227,7 +227,7 @@ namespace com.renvolor.RFIDLibrary
                             }
                             break;
                         case 6:
-                            ant_name = getAVPStatus();
+                            status = getAVPStatus();
                             // Setting the position to capacity marks the whole buffer as consumed.
                             // The loop then finishes with parsing_case 0 and tag left null.
                             IBuffer.position(IBuffer.capacity());
@@ -242,7 +242,7 @@ namespace com.renvolor.RFIDLibrary
                                 // values are assumed here.
                                 reader_ant_name = "Ant0";
                                 index = IBuffer.position();
-                                epcdata = getDataAVPCompact(17);
+                                epcdata = getDataAVPCompact(AVPCommands.AVP_TAGID);
 
                                 if (rssi == true)
                                 {
@@ -262,7 +262,7 @@ namespace com.renvolor.RFIDLibrary
                                     break;
                                 }
 
-                                tag = new CAENRFIDTag(epcdata, protocol, (short)epcdata.Length, LSource, reader_ant_name, (short)0, tagSeenTime);
+                                tag = new CAENRFIDTag(epcdata, protocol, (short)epcdata.Length, LSource, reader_ant_name, 0, tagSeenTime);
                                 parsing_case = 0;
                             }
                             catch
@@ -276,7 +276,7 @@ namespace com.renvolor.RFIDLibrary
                         case 8:
                             try
                             {
-                                rssi_value = getShortAVP(122);
+                                rssi_value = getShortAVP(AVPCommands.AVP_RSSI);
 
                                 if (TID == true)
                                 {
@@ -302,7 +302,7 @@ namespace com.renvolor.RFIDLibrary
                         case 9:
                             try
                             {
-                                tidlen = getShortAVP(80);
+                                tidlen = getShortAVP(AVPCommands.AVP_LENGTH);
 
                                 // A TID length of 0 means no TID data AVP follows, so the tag is
                                 // built without one.
@@ -330,7 +330,7 @@ namespace com.renvolor.RFIDLibrary
                         case 10:
                             try
                             {
-                                data = getDataAVP(77, tidlen);
+                                data = getDataAVP(AVPCommands.AVP_TAG_VALUE, tidlen);
 
                                 if (XPC == true)
                                 {
@@ -352,7 +352,7 @@ namespace com.renvolor.RFIDLibrary
                             {
                                 // The extra data is always read as exactly 4 bytes. data stays null
                                 // unless a TID was read, so the tag then has no TID.
-                                userdata = getDataAVP(124, 4);
+                                userdata = getDataAVP(AVPCommands.AVP_XPC, 4);
                                 tag = new CAENRFIDTag(epcdata, protocol, (short)epcdata.Length, LSource, reader_ant_name, rssi_value, data, tagSeenTime, userdata);
                                 parsing_case = 0;
                             }
@@ -372,7 +372,7 @@ namespace com.renvolor.RFIDLibrary
                     
                 }
 
-                if (ant_name.Equals("Status_OK"))
+                if (status.Equals("Status_OK"))
                 {
                     rescod = true;
                 }
@@ -397,13 +397,11 @@ namespace com.renvolor.RFIDLibrary
                 int parsing_case = 0;
 
                 String lsource_name;
-                String ant_name = "@ Communication Error";
+                String status = "@ Communication Error";
                 String reader_ant_name = "";
                 DateTime tagSeenTime = DateTime.Now;
 
-                short hlen = HEADER_SIZE - 6;
-
-                short len = 12, rssi_value = (short)0, tidlen = (short)0;
+                short len = 12, rssi_value = 0, tidlen = 0;
                 byte[] data = new byte[2];
                 byte[] tiddata;
 
@@ -424,7 +422,7 @@ namespace com.renvolor.RFIDLibrary
                             try
                             {
                                 index = IBuffer.position();
-                                lsource_name = getstringAVP(251, MAX_CHAR_DESCRIPTION);
+                                lsource_name = getstringAVP(AVPCommands.AVP_SOURCE_NAME, MAX_CHAR_DESCRIPTION);
 
                                 if ((!lsource_name.Equals(LSource.GetName())))
                                 {
@@ -444,7 +442,7 @@ namespace com.renvolor.RFIDLibrary
                         case 1:
                             try
                             {
-                                reader_ant_name = getstringAVP(34, 5);
+                                reader_ant_name = getstringAVP(AVPCommands.AVP_READPOINT_NAME, 5);
                                 parsing_case = 2;
                             }
                             catch
@@ -456,7 +454,7 @@ namespace com.renvolor.RFIDLibrary
                         case 2:
                             try
                             {
-                                runixsec = getDateAVP(16);
+                                runixsec = getDateAVP(AVPCommands.AVP_TIMESTAMP);
                                 tagSeenTime = DateTimeHelperClass.FromUnixSec2DateTime(runixsec[0]);
                                 tagSeenTime = tagSeenTime.AddMilliseconds(runixsec[1] / 1000);
                                 parsing_case = 3;
@@ -470,7 +468,7 @@ namespace com.renvolor.RFIDLibrary
                         case 4:
                             try
                             {
-                                len = getShortAVP(15);
+                                len = getShortAVP(AVPCommands.AVP_TAGIDLENGTH);
                                 parsing_case = 5;
                             }
                             catch
@@ -482,7 +480,7 @@ namespace com.renvolor.RFIDLibrary
                         case 3:
                             try
                             {
-                                Proto proto = (Proto)getShortAVP(18);
+                                Proto proto = (Proto)getShortAVP(AVPCommands.AVP_TAGTYPE);
 
                                 switch (proto)
                                 {
@@ -523,7 +521,7 @@ namespace com.renvolor.RFIDLibrary
                             try
                             {
                                 index = IBuffer.position();
-                                data = getDataAVP(17, len);
+                                data = getDataAVP(AVPCommands.AVP_TAGID, len);
 
                                 if (rssi == true)
                                 {
@@ -538,7 +536,7 @@ namespace com.renvolor.RFIDLibrary
                                         break;
                                     }
 
-                                    tag = new CAENRFIDTag(data, protocol, (short)data.Length, LSource, reader_ant_name, (short)0, tagSeenTime);
+                                    tag = new CAENRFIDTag(data, protocol, (short)data.Length, LSource, reader_ant_name, 0, tagSeenTime);
                                     ret.Add(tag);
                                     parsing_case = 0;
                                 }
@@ -549,14 +547,14 @@ namespace com.renvolor.RFIDLibrary
                             }
                             break;
                         case 6:
-                            ant_name = getAVPStatus();
+                            status = getAVPStatus();
                             IBuffer.position(IBuffer.capacity());
                             break;
                         //rssi
                         case 7:
                             try
                             {
-                                rssi_value = getShortAVP(122);
+                                rssi_value = getShortAVP(AVPCommands.AVP_RSSI);
 
                                 // With TID the tag is added by the TID step at case 9.
                                 if (TID == true)
@@ -578,7 +576,7 @@ namespace com.renvolor.RFIDLibrary
                         case 9:
                             try
                             {
-                                tidlen = getShortAVP(80);
+                                tidlen = getShortAVP(AVPCommands.AVP_LENGTH);
 
                                 if (tidlen == 0)
                                 {
@@ -600,7 +598,7 @@ namespace com.renvolor.RFIDLibrary
                         case 10:
                             try
                             {
-                                tiddata = getDataAVP(77, tidlen);
+                                tiddata = getDataAVP(AVPCommands.AVP_TAG_VALUE, tidlen);
                                 tag = new CAENRFIDTag(data, protocol, (short)data.Length, LSource, reader_ant_name, rssi_value, tiddata, tagSeenTime);
                                 ret.Add(tag);
                                 parsing_case = 0;
@@ -612,7 +610,7 @@ namespace com.renvolor.RFIDLibrary
                             break;
                     }
                 }
-                if (ant_name.Equals("Status_OK"))
+                if (status.Equals("Status_OK"))
                 {
                     rescod = true;
                 }

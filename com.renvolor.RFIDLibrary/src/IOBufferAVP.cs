@@ -66,7 +66,7 @@ namespace com.renvolor.RFIDLibrary
             /// Reads the header of the AVP at the position and returns its value length. Throws
             /// when the AVP is not of the given type or runs past the packet.
             /// </summary>
-            private int getAVPHeader(int type)
+            private int getAVPHeader(AVPCommands type)
             {
                 try
                 {
@@ -74,7 +74,7 @@ namespace com.renvolor.RFIDLibrary
                     int length = IBuffer.getShort() - 6;
                     int attribute = IBuffer.getShort();
 
-                    if (attribute == type && length >= 0 && length <= IBuffer.capacity() - IBuffer.position())
+                    if (attribute == (int)type && length >= 0 && length <= IBuffer.capacity() - IBuffer.position())
                         return length;
                 }
                 catch (Exception e) { }
@@ -82,7 +82,7 @@ namespace com.renvolor.RFIDLibrary
                 throw new CAENRFIDException("@ Communication Error");
             }
 
-            protected internal String getstringAVP(int type, int maxChars)
+            protected internal String getstringAVP(AVPCommands type, int maxChars)
             {
                 byte[] value = getDataAVPCompact(type);
                 String text = Encoding.ASCII.GetString(value).Split('\0')[0];
@@ -90,7 +90,7 @@ namespace com.renvolor.RFIDLibrary
                 return (text.Length > maxChars) ? text.Substring(0, maxChars) : text;
             }
 
-            protected internal short getShortAVP(int type)
+            protected internal short getShortAVP(AVPCommands type)
             {
                 return ByteBuffer.wrap(getDataAVP(type, 2)).getShort();
             }
@@ -98,7 +98,7 @@ namespace com.renvolor.RFIDLibrary
             /// <summary>
             /// Returns the first length bytes of the AVP's value and moves past the whole AVP.
             /// </summary>
-            protected internal byte[] getDataAVP(int type, int length)
+            protected internal byte[] getDataAVP(AVPCommands type, int length)
             {
                 int start = IBuffer.position();
                 int avplen = getAVPHeader(type);
@@ -115,7 +115,7 @@ namespace com.renvolor.RFIDLibrary
             /// <summary>
             /// Returns the whole value of the AVP, its length taken from the AVP header.
             /// </summary>
-            protected internal byte[] getDataAVPCompact(int type)
+            protected internal byte[] getDataAVPCompact(AVPCommands type)
             {
                 int start = IBuffer.position();
                 int avplen = getAVPHeader(type);
@@ -127,7 +127,7 @@ namespace com.renvolor.RFIDLibrary
             /// <summary>
             /// The value holds seconds since 1970 and microseconds, two 32-bit words.
             /// </summary>
-            protected internal uint[] getDateAVP(int type)
+            protected internal uint[] getDateAVP(AVPCommands type)
             {
                 ByteBuffer value = ByteBuffer.wrap(getDataAVP(type, 8));
 
