@@ -101,7 +101,7 @@ namespace com.renvolor.RFIDLibrary
 				throw new CAENRFIDException(ex.ToString());
 			}
 			// Only a reader result of 1 counts as present; any other value returns false.
-			if(ret==(short) 1)
+			if(ret==1)
 			{
 				return true;
 			}
@@ -123,7 +123,7 @@ namespace com.renvolor.RFIDLibrary
 			{
 				throw new CAENRFIDException(ex.ToString());
 			}
-			if(ret==(short) 1)
+			if(ret==1)
 			{
 				return true;
 			}
@@ -152,7 +152,7 @@ namespace com.renvolor.RFIDLibrary
 			try
 			{
 				short ret = this.MainReader.GetChannelStatus(this.Nome);
-				if(ret==(short) 1)
+				if(ret==1)
 				{
 					return true;
 				}

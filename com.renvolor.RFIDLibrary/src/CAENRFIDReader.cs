@@ -11,7 +11,7 @@ namespace com.renvolor.RFIDLibrary
 		/// <summary>
 		/// Delegate type used to hand a CAENRFIDEventArgs on to event listeners.
 		/// </summary>
-		private delegate void mydelegate(CAENRFIDEventArgs e);
+		private delegate void RaiseEventDelegate(CAENRFIDEventArgs e);
 
 		/// <summary>
 		/// Command codes sent to the reader. Each value is the wire code, so entries must not be

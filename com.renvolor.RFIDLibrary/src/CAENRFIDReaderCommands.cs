@@ -104,7 +104,7 @@ namespace com.renvolor.RFIDLibrary
 		{
 			bool rescod;
 			short pid = Provider.NextPid;
-			mydelegate handOn = new mydelegate(OnCAENRFIDEvent);
+			RaiseEventDelegate handOn = new RaiseEventDelegate(OnCAENRFIDEvent);
 
 			m_provider.SetInventoryPID(pid);
 			Send(pid, Commands.NEWRAWREADID_COMMAND, AVP(AVPCommands.AVP_SOURCE_NAME, source.GetName()));
