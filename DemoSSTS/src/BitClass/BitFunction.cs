@@ -8,15 +8,15 @@ namespace BitClass
         public int GetBitFlag(int number, int bitNumber)
         {
             int temp = number & 0xFF;
-            int bitFlag = (byte)((temp >> bitNumber) & 0x01);
+            int bitFlag = (temp >> bitNumber) & 0x01;
             return bitFlag;
         }
-        public byte SetBitFlag(byte FlagNumber, int flagNumber, int Valuebit)
+        public byte SetBitFlag(byte number, int bitNumber, int valueBit)
         {
-            int temp = FlagNumber & 0xFF;
-            // Clears the bit and then ORs in the low bit of Valuebit, so any odd value sets it.
+            int temp = number & 0xFF;
+            // Clears the bit and then ORs in the low bit of valueBit, so any odd value sets it.
             // Example: SetBitFlag(0x0F, 2, 0) gives 0x0B.
-            byte setBitFlag = (byte)((temp & ~(1 << flagNumber)) | ((Valuebit & 1) << flagNumber));
+            byte setBitFlag = (byte)((temp & ~(1 << bitNumber)) | ((valueBit & 1) << bitNumber));
             return setBitFlag;
         }
 
