@@ -121,7 +121,7 @@ namespace DemoSSTS
             public static readonly ushort RadioSensMedium = ((1 << 5) | (0 << 4));
             public static readonly ushort RadioSensHigh = (1 << 5 | 1 << 4);
             public static readonly ushort MeanKineticsEnable = (1 << 6);
-            public static readonly ushort ArreniusEnable = (1 << 7);
+            public static readonly ushort ArrheniusEnable = (1 << 7);
         }
 
         /// <summary>
@@ -1343,11 +1343,11 @@ namespace DemoSSTS
                         tempShort = (ushort)(dummy[0] << 8 | dummy[1]);//LSB/MSB
 
                         // Same read-modify-write as MEANKINETICS_ENABLE, on bit 7.
-                        Arflag = ((tempShort & ControlRegisterBitMask.ArreniusEnable) == ControlRegisterBitMask.ArreniusEnable);
+                        Arflag = ((tempShort & ControlRegisterBitMask.ArrheniusEnable) == ControlRegisterBitMask.ArrheniusEnable);
                         if (flag == true && Arflag != true)
-                            tempShort = (ushort)(tempShort + ControlRegisterBitMask.ArreniusEnable);
+                            tempShort = (ushort)(tempShort + ControlRegisterBitMask.ArrheniusEnable);
                         else if (flag == false && Arflag != false)
-                            tempShort = (ushort)(tempShort - ControlRegisterBitMask.ArreniusEnable);
+                            tempShort = (ushort)(tempShort - ControlRegisterBitMask.ArrheniusEnable);
                         else return;
                         if (IsLogging() == false)
                             WriteWithRetry(TagInfo.GetSource(), TagInfo,
@@ -1471,7 +1471,7 @@ namespace DemoSSTS
                     data = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                           RegisterMemBank, ControlRegisterAddress, 2);
                     result = (ushort)(data[0] << 8 | data[1]);//LSB/MSB
-                    flag = ((result & ControlRegisterBitMask.ArreniusEnable) == ControlRegisterBitMask.ArreniusEnable);
+                    flag = ((result & ControlRegisterBitMask.ArrheniusEnable) == ControlRegisterBitMask.ArrheniusEnable);
                     ((ConfigurationArrhenius)HistoConf.Items[1]).EnableArrhenius = flag;
                     tempResult = flag;
                     break;
@@ -2238,18 +2238,16 @@ namespace DemoSSTS
 
                         for (k = 0; k < iBin.Length; k++)
                         {
-                            // The names are swapped here: thr holds the sample interval from +32
-                            // and si the threshold from +64.
-                            thr = (ushort)(read_data[32 + (k * 2)] << 8 | read_data[32 + (k * 2 + 1)]);  //LSB/MSB
-                            tempBinThrsHl.sampleInterval.Add(thr);
-                            iBin[k].SamplingInterval = thr.ToString();
+                            si = (ushort)(read_data[32 + (k * 2)] << 8 | read_data[32 + (k * 2 + 1)]);  //LSB/MSB
+                            tempBinThrsHl.sampleInterval.Add(si);
+                            iBin[k].SamplingInterval = si.ToString();
                         }
 
                         for (l = 0; l < iBin.Length; l++)
                         {
-                            si = (ushort)(read_data[64 + (l * 2)] << 8 | read_data[64 + (l * 2 + 1)]);  //LSB/MSB
-                            tempBinThrsHl.Threshold.Add(si);
-                            iBin[l].Threshold = si.ToString();
+                            thr = (ushort)(read_data[64 + (l * 2)] << 8 | read_data[64 + (l * 2 + 1)]);  //LSB/MSB
+                            tempBinThrsHl.Threshold.Add(thr);
+                            iBin[l].Threshold = thr.ToString();
                         }
 
                         result = tempBinThrsHl;
