@@ -19,7 +19,7 @@ namespace DemoSSTS
         /************************************************
          * Register & Memory Areas definition and constansts
          * ********************************************/
-        public static readonly short RegisterMemBank = (short)(0x0003);
+        public static readonly short RegisterMemBank = 0x0003;
         /// <summary>
         /// Addresses are passed straight to the reader as start offsets. Each register is a 16-bit
         /// word sent most-significant byte first, so data[0] is the high byte.
@@ -447,13 +447,13 @@ namespace DemoSSTS
             int bit0 = bf.GetBitFlag(BitConverter.GetBytes(data)[0], 0);
             int bit1 = bf.GetBitFlag(BitConverter.GetBytes(data)[0], 1);
             if (bit1 == 1 && bit0 == 0)
-                iStatus.BatteryLevel = (ushort)StatusRegisterBitMask.BatteryMid;
+                iStatus.BatteryLevel = StatusRegisterBitMask.BatteryMid;
             else if (bit1 == 0 && bit0 == 1)
-                iStatus.BatteryLevel = (ushort)StatusRegisterBitMask.BatteryLow;
+                iStatus.BatteryLevel = StatusRegisterBitMask.BatteryLow;
             else if (bit1 == 1 && bit0 == 1)
-                iStatus.BatteryLevel = (ushort)StatusRegisterBitMask.BatteryHigh;
+                iStatus.BatteryLevel = StatusRegisterBitMask.BatteryHigh;
             else
-                iStatus.BatteryLevel = (ushort)StatusRegisterBitMask.BatteryEmpty;
+                iStatus.BatteryLevel = StatusRegisterBitMask.BatteryEmpty;
             StatusConf.LEVEL_BATTERY = iStatus.BatteryLevel;
 
             // Lettura e set alarm allo stato corrente
@@ -511,13 +511,13 @@ namespace DemoSSTS
             int bit0 = bf.GetBitFlag(BitConverter.GetBytes(data)[0], 0);
             int bit1 = bf.GetBitFlag(BitConverter.GetBytes(data)[0], 1);
             if (bit1 == 1 && bit0 == 0)
-                iStatus.BatteryLevel = (ushort)StatusRegisterBitMask.BatteryMid;
+                iStatus.BatteryLevel = StatusRegisterBitMask.BatteryMid;
             else if (bit1 == 0 && bit0 == 1)
-                iStatus.BatteryLevel = (ushort)StatusRegisterBitMask.BatteryLow;
+                iStatus.BatteryLevel = StatusRegisterBitMask.BatteryLow;
             else if (bit1 == 1 && bit0 == 1)
-                iStatus.BatteryLevel = (ushort)StatusRegisterBitMask.BatteryHigh;
+                iStatus.BatteryLevel = StatusRegisterBitMask.BatteryHigh;
             else
-                iStatus.BatteryLevel = (ushort)StatusRegisterBitMask.BatteryEmpty;
+                iStatus.BatteryLevel = StatusRegisterBitMask.BatteryEmpty;
             StatusConf.LEVEL_BATTERY = iStatus.BatteryLevel;
           
             iStatus.BinAlarm = new bool[0];
@@ -590,9 +590,9 @@ namespace DemoSSTS
             for (int i = 0; i < nbins; i++)
             {
                 if (i < 8)
-                    Alarms[i] = (new BitFunction().GetBitFlag(alarms[1], i) == 0) ? false : true;
+                    Alarms[i] = new BitFunction().GetBitFlag(alarms[1], i) != 0;
                 else
-                    Alarms[i] = (new BitFunction().GetBitFlag(alarms[0], i - 8) == 0) ? false : true;
+                    Alarms[i] = new BitFunction().GetBitFlag(alarms[0], i - 8) != 0;
             }
             
             return Alarms;
@@ -610,9 +610,9 @@ namespace DemoSSTS
             for (int i = 0; i < nbins; i++)
             {
                 if (i < 8)
-                    Alarms[i] = (new BitFunction().GetBitFlag(alarms[1], i) == 0) ? false : true;
+                    Alarms[i] = new BitFunction().GetBitFlag(alarms[1], i) != 0;
                 else
-                    Alarms[i] = (new BitFunction().GetBitFlag(alarms[0], i - 8) == 0) ? false : true;
+                    Alarms[i] = new BitFunction().GetBitFlag(alarms[0], i - 8) != 0;
             }
             return Alarms;
         }
@@ -680,20 +680,17 @@ namespace DemoSSTS
                 if (((samples * SAM_ENTRY_SZ) % 32) > 0)
                 {
                     // add an extra block
-                    nIterations = (int)Math.Floor((decimal)((samples * SAM_ENTRY_SZ) / 32)) + 1;
+                    nIterations = (samples * SAM_ENTRY_SZ) / 32 + 1;
                 }
                 else
                 {
                     // symply use all blocks required
-                    nIterations = (int)Math.Floor((decimal)((samples * SAM_ENTRY_SZ) / 32));
+                    nIterations = (samples * SAM_ENTRY_SZ) / 32;
                 }
                 byte[] inArray = new byte[32 * nIterations];
-                byte[] beforeBlk = new byte[32];
+                byte[] beforeBlk;
 
-                TimeSpan elapsed = new TimeSpan();
-                DateTime start = new DateTime();
-                DateTime end = new DateTime();
-                start = DateTime.Now;
+                DateTime start = DateTime.Now;
                 // One read per block, each at the next 32-byte offset from LogAreaStartAddress.
                 for (int i = 0; i < nIterations; i++)
                 {
@@ -701,8 +698,8 @@ namespace DemoSSTS
                                                         RegisterMemBank, (short)(LogAreaStartAddress + i * 32), 32);
                     beforeBlk.CopyTo(inArray, i * 32);
                 }
-                end = DateTime.Now;
-                elapsed = end.Subtract(start);
+                DateTime end = DateTime.Now;
+                TimeSpan elapsed = end.Subtract(start);
 
                 // The whole seconds of the transfer, then its milliseconds as three digits.
                 MessageBox.Show("Data downloaded: " + samples + "samples(included each timestamp) in "
@@ -748,21 +745,18 @@ namespace DemoSSTS
                 if (((samples * 2) % 32) > 0 )
                 {
                     // add an extra block
-                    nIterations = (int)Math.Floor((decimal)((samples * 2) / 32)) + 1;
+                    nIterations = (samples * 2) / 32 + 1;
                 }
                 else
                 {
                     // symply use all blocks required
-                    nIterations = (int)Math.Floor((decimal)((samples * 2) / 32));
+                    nIterations = (samples * 2) / 32;
                 }
 
                 byte[] inArray = new byte[32 * nIterations];
-                byte[] beforeBlk = new byte[32];
+                byte[] beforeBlk;
 
-                TimeSpan elapsed = new TimeSpan();
-                DateTime start = new DateTime();
-                DateTime end = new DateTime();
-                start = DateTime.Now;
+                DateTime start = DateTime.Now;
                 
                 for (int i = 0; i < nIterations; i++ )
                 {
@@ -770,8 +764,8 @@ namespace DemoSSTS
                                                         RegisterMemBank, (short)(LogAreaStartAddress + i * 32), 32);
                     beforeBlk.CopyTo(inArray, i * 32);
                 }
-                end = DateTime.Now;
-                elapsed = end.Subtract(start);
+                DateTime end = DateTime.Now;
+                TimeSpan elapsed = end.Subtract(start);
 
                 MessageBox.Show("Data downloaded: " + samples + "samples(without timestamping) in "
                                 + (int)elapsed.TotalSeconds + "," + elapsed.Milliseconds.ToString("000") + " seconds.", "Information"
@@ -1041,8 +1035,7 @@ namespace DemoSSTS
         /// <returns>byte[] big endian</returns>
         public byte[] ReverseBytes(ushort var)
         {
-            byte[] temp = new byte[2];
-            temp = BitConverter.GetBytes(var);
+            byte[] temp = BitConverter.GetBytes(var);
             List<byte> temp1 = new List<byte>(2);
             temp1.AddRange(temp);
             temp1.Reverse();
@@ -1051,8 +1044,7 @@ namespace DemoSSTS
 
         public byte[] ReverseBytes(float var)
         {
-            byte[] temp = new byte[4];
-            temp = BitConverter.GetBytes(var);
+            byte[] temp = BitConverter.GetBytes(var);
             List<byte> temp1 = new List<byte>(4);
             temp1.AddRange(temp);
             temp1.Reverse();
@@ -1064,8 +1056,7 @@ namespace DemoSSTS
         /// </summary>
         public byte[] ReverseBytes(int var)
         {
-            byte[] temp = new byte[4];
-            temp = BitConverter.GetBytes(var);
+            byte[] temp = BitConverter.GetBytes(var);
             List<byte> temp1 = new List<byte>(4);
             temp1.AddRange(temp);
             temp1.Reverse();
@@ -1126,7 +1117,7 @@ namespace DemoSSTS
                 {
                     
                     case GeneralParam.BUTTON_ENABLE:
-                        flag = ((bool)gvalue) ? true : false;
+                        flag = (bool)gvalue;
 
                         tempR = ReadWithRetry(TagInfo.GetSource(), TagInfo,RegisterMemBank, ControlRegisterAddress,2);
                         tempUshort = (ushort)(tempR[0] << 8 | tempR[1]);//LSB/MSB
@@ -1190,7 +1181,7 @@ namespace DemoSSTS
                         ((ConfigurationGeneralConf)HistoConf.Items[0]).ETA = gvalue.ToString();
                         break;
                     case GeneralParam.RESET_MEMORY:
-                        flag = ((bool)gvalue) ? true : false;
+                        flag = (bool)gvalue;
 
                         dummy = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                            RegisterMemBank, ControlRegisterAddress, 2);
@@ -1267,7 +1258,7 @@ namespace DemoSSTS
                     case GeneralParam.SAMPLING_DELAY:
                         // Parsed as an unsigned 16-bit delay. getShippingDate later adds it as
                         // seconds.
-                        stepChooser = (ushort)ushort.Parse(gvalue.ToString());
+                        stepChooser = ushort.Parse(gvalue.ToString());
                         if (IsLogging() == false)
                             WriteWithRetry(TagInfo.GetSource(), TagInfo,
                                                 RegisterMemBank, SamplingDelayAddress, 2,
@@ -1277,7 +1268,7 @@ namespace DemoSSTS
                         ((ConfigurationGeneralConf)HistoConf.Items[0]).StartDelay = stepChooser.ToString();
                         break;
                     case GeneralParam.SAMPLING_DELAY_ENABLE:
-                        flag = ((bool)gvalue) ? true : false;
+                        flag = (bool)gvalue;
 
                         settings = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                            RegisterMemBank, ControlRegisterAddress, 2);
@@ -1302,7 +1293,7 @@ namespace DemoSSTS
                             ((ConfigurationGeneralConf)HistoConf.Items[0]).StartDelayEnable = false;
                         break;
                     case GeneralParam.START_LOGGING:
-                        flag = ((bool)gvalue) ? true : false;
+                        flag = (bool)gvalue;
 
                         tempR = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                            RegisterMemBank, ControlRegisterAddress, 2);
@@ -1322,7 +1313,7 @@ namespace DemoSSTS
                         StatusConf.START_LOGGING = flag;
                         break;
                     case GeneralParam.SAMPLE_STORE_TIME:
-                        flag = ((bool)gvalue) ? true : false;
+                        flag = (bool)gvalue;
                        
                             if (flag == true)
                                 tempShort = 0xFFFF;
@@ -1336,7 +1327,7 @@ namespace DemoSSTS
                             ((ConfigurationGeneralConf)HistoConf.Items[0]).StoreSampleTime = flag;
                         break;
                     case GeneralParam.ARRHENIUS_ENABLE:
-                        flag = ((bool)gvalue) ? true : false;
+                        flag = (bool)gvalue;
 
                         dummy = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                            RegisterMemBank, ControlRegisterAddress, 2);
@@ -1359,7 +1350,7 @@ namespace DemoSSTS
                             ((ConfigurationArrhenius)HistoConf.Items[1]).EnableArrhenius = false;
                         break;
                     case GeneralParam.MEANKINETICS_ENABLE:
-                        flag = ((bool)gvalue) ? true : false;
+                        flag = (bool)gvalue;
 
                         dummy = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                            RegisterMemBank, ControlRegisterAddress, 2);
@@ -1487,9 +1478,9 @@ namespace DemoSSTS
                     dummy[1] = data[0];
                     dummy[2] = data[3];
                     dummy[3] = data[2];
-                    rResult = (float)BitConverter.ToSingle(dummy, 0);
+                    rResult = BitConverter.ToSingle(dummy, 0);
                     StatusConf.ARRHENIUS_VALUE = rResult;
-                    tempResult = (float)rResult;
+                    tempResult = rResult;
                     break;
                 case GeneralParam.BATTERYLEVEL:
 
@@ -1499,12 +1490,12 @@ namespace DemoSSTS
                     // A level of 3 also contains the Mid bit pattern, so this order of tests never
                     // returns BatteryHigh.
                     if ((result & StatusRegisterBitMask.BatteryMid) == StatusRegisterBitMask.BatteryMid)
-                        tempResult = (ushort)StatusRegisterBitMask.BatteryMid;
+                        tempResult = StatusRegisterBitMask.BatteryMid;
                     else if ((result & StatusRegisterBitMask.BatteryLow) == StatusRegisterBitMask.BatteryLow)
-                        tempResult = (ushort)StatusRegisterBitMask.BatteryLow;
+                        tempResult = StatusRegisterBitMask.BatteryLow;
                     else if ((result & StatusRegisterBitMask.BatteryHigh) == StatusRegisterBitMask.BatteryHigh)
-                        tempResult = (ushort)StatusRegisterBitMask.BatteryHigh;
-                    else tempResult = (ushort)StatusRegisterBitMask.BatteryEmpty;
+                        tempResult = StatusRegisterBitMask.BatteryHigh;
+                    else tempResult = StatusRegisterBitMask.BatteryEmpty;
                     StatusConf.LEVEL_BATTERY = (ushort)tempResult;
                     break;
                 case GeneralParam.BUTTON_ENABLE:
@@ -1576,7 +1567,7 @@ namespace DemoSSTS
                                                           RegisterMemBank, LastSampleAddress, 2);
                     result = (ushort)(data[0] << 8 | data[1]);//LSB/MSB
                     rResult = FixPToFloat(result);
-                    StatusConf.LAST_TEMPERATURE = (float)rResult;
+                    StatusConf.LAST_TEMPERATURE = rResult;
                     tempResult = rResult;
                     break;
                 case GeneralParam.MEANKINETICS_ALARM:
@@ -1602,8 +1593,8 @@ namespace DemoSSTS
                     data = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                            RegisterMemBank, MKTTempAddress, 2);
 
-                    rResult = (float)FixPToFloat((ushort)(data[0] << 8 | data[1]));
-                    tempResult = (float)rResult;
+                    rResult = FixPToFloat((ushort)(data[0] << 8 | data[1]));
+                    tempResult = rResult;
                     StatusConf.MKT_VALUE = rResult;
                     break;
                 case GeneralParam.MEMORYFULL_ALARM:
@@ -1699,15 +1690,15 @@ namespace DemoSSTS
                     tempConfControl = new Conf_Control();
                     bf = new BitFunction();
 
-                    tempConfControl.arrheniusEnable = ((bf.GetBitFlag(data[1], 7) == 1) ? true : false);
+                    tempConfControl.arrheniusEnable = bf.GetBitFlag(data[1], 7) == 1;
                     ((ConfigurationArrhenius)HistoConf.Items[1]).EnableArrhenius = tempConfControl.arrheniusEnable;
                     ((ConfigurationArrhenius)HistoConf.Items[1]).EnableArrheniusSpecified = tempConfControl.arrheniusEnable;
-                    tempConfControl.delayStartEnable = ((bf.GetBitFlag(data[1], 3) == 1) ? true : false);
+                    tempConfControl.delayStartEnable = bf.GetBitFlag(data[1], 3) == 1;
                     ((ConfigurationGeneralConf)HistoConf.Items[0]).StartDelayEnable = tempConfControl.delayStartEnable;
-                    tempConfControl.mktEnable = ((bf.GetBitFlag(data[1], 6) == 1) ? true : false);
+                    tempConfControl.mktEnable = bf.GetBitFlag(data[1], 6) == 1;
                     ((ConfigurationMeanKinetics)HistoConf.Items[2]).EnableMKT = tempConfControl.mktEnable;
                     ((ConfigurationMeanKinetics)HistoConf.Items[2]).EnableMKTSpecified = tempConfControl.mktEnable;
-                    tempConfControl.startButtonEnable = ((bf.GetBitFlag(data[1], 1) == 1) ? true : false);
+                    tempConfControl.startButtonEnable = bf.GetBitFlag(data[1], 1) == 1;
                     ((ConfigurationGeneralConf)HistoConf.Items[0]).EnableStartStopButton = tempConfControl.startButtonEnable;
                     ((ConfigurationGeneralConf)HistoConf.Items[0]).EnableStartStopButtonSpecified = tempConfControl.startButtonEnable;
                     // Bits 5 and 4 combined into 0..3. Example: bit5 = 1, bit4 = 0 gives 2, which
@@ -1801,7 +1792,7 @@ namespace DemoSSTS
                         fourByte[3] = converted_arr[2];
                         WriteWithRetry(TagInfo.GetSource(), TagInfo,
                                                 RegisterMemBank, Shelf_Q10_TempLowAddress, 4, fourByte);
-                        ((ConfigurationArrhenius)HistoConf.Items[1]).ShelfQ10 = ((string)value).ToString();
+                        ((ConfigurationArrhenius)HistoConf.Items[1]).ShelfQ10 = (string)value;
                         break;
                     case HistoParam.ARRHENIUS_REFTIME:
                         // Parsed as signed, so values above 32767 throw even though the tag word
@@ -1809,13 +1800,13 @@ namespace DemoSSTS
                         converted_arr = BitConverter.GetBytes(short.Parse((string)value));
                         WriteWithRetry(TagInfo.GetSource(), TagInfo,
                                                 RegisterMemBank, ShelfRefTimeAddress, 2, ReverseBytes(converted_arr));
-                        ((ConfigurationArrhenius)HistoConf.Items[1]).ShelfRefTime = ((string)value).ToString();
+                        ((ConfigurationArrhenius)HistoConf.Items[1]).ShelfRefTime = (string)value;
                         break;
                     case HistoParam.ARRHENIUS_THRESHOLD:
                         converted_arr = BitConverter.GetBytes(short.Parse((string)value));
                         WriteWithRetry(TagInfo.GetSource(), TagInfo,
                                                 RegisterMemBank, ShelfLifeThresholdAddress, 2, ReverseBytes(converted_arr));
-                        ((ConfigurationArrhenius)HistoConf.Items[1]).ShelfThreshold = ((string)value).ToString();
+                        ((ConfigurationArrhenius)HistoConf.Items[1]).ShelfThreshold = (string)value;
                         break;
 
 
@@ -1828,14 +1819,14 @@ namespace DemoSSTS
                         fourByte[3] = converted_arr[2];
                         WriteWithRetry(TagInfo.GetSource(), TagInfo,
                                                 RegisterMemBank, MKTActiveEnergyLowAddress, 4, fourByte);
-                        ((ConfigurationMeanKinetics)HistoConf.Items[2]).EnergyActivation = ((string)value).ToString();
+                        ((ConfigurationMeanKinetics)HistoConf.Items[2]).EnergyActivation = (string)value;
                         break;
                     case HistoParam.MEANKINETICS_THRESHOLD:
                         // The threshold is stored in the same fixed point as the temperatures.
                         converted_arr = BitConverter.GetBytes((short)(FloatToFixP(float.Parse((string)value))));
                         WriteWithRetry(TagInfo.GetSource(), TagInfo,
                                                 RegisterMemBank, MKTThresholdAddress, 2, ReverseBytes(converted_arr));
-                        ((ConfigurationMeanKinetics)HistoConf.Items[2]).MKTThreshold = ((string)value).ToString();
+                        ((ConfigurationMeanKinetics)HistoConf.Items[2]).MKTThreshold = (string)value;
                         break;
                     case HistoParam.ALL_ARRHENIUS:
                         tempArrheniusParam = (ARRHENIUS_Param)value;
@@ -2179,13 +2170,13 @@ namespace DemoSSTS
                         {
                             if (b < 8) i = bf.GetBitFlag(read_data[1], b);
                             else i = bf.GetBitFlag(read_data[0], b - 8);
-                            tempBinParam.BinEnable.Add((i == 1) ? true : false);
+                            tempBinParam.BinEnable.Add(i == 1);
                         }
                         for (c = 0; c < 16; c++)
                         {
                             if (c < 8) i = bf.GetBitFlag(read_data[3], c);
                             else i = bf.GetBitFlag(read_data[2], c - 8);
-                            tempBinParam.BinEnableStore.Add((i == 1) ? true : false);
+                            tempBinParam.BinEnableStore.Add(i == 1);
                         }
                         // Any nonzero time-store word counts as enabled.
                         if (read_data[4] == 0x00 && read_data[5] == 0x00)
@@ -2331,7 +2322,7 @@ namespace DemoSSTS
                     case HistoParam.THRESHOLD:
 
 
-                        tempushort = (ushort)ushort.Parse((string)value);
+                        tempushort = ushort.Parse((string)value);
                         iBin = ((ConfigurationBins)HistoConf.Items[3]).Bin;
                         if (binIndex < 0 || binIndex > iBin.Length)
                             throw new Exception("Incorrect Parameter:index out of range");
@@ -2345,7 +2336,7 @@ namespace DemoSSTS
 
                         // No index check: the write goes to whatever word binIndex selects, and
                         // only the cache update can throw.
-                        tempushort = (ushort)ushort.Parse((string)value);
+                        tempushort = ushort.Parse((string)value);
 
                         if (IsLogging() == false)
                             WriteWithRetry(TagInfo.GetSource(), TagInfo,
@@ -2484,7 +2475,7 @@ namespace DemoSSTS
                         aux = (ushort)(read_data[0] << 8 | read_data[1]);//LSB/MSB
                         tempushort = (ushort)Math.Pow(2, binIndex);
                         result = ((aux & tempushort) == tempushort);
-                        iBin[binIndex].StoreSample = ((bool)result) ? true : false;
+                        iBin[binIndex].StoreSample = (bool)result;
                         break;
                     case HistoParam.SAMPLE_INTERVAL:
                         iBin = ((ConfigurationBins)HistoConf.Items[3]).Bin;
@@ -2688,10 +2679,8 @@ namespace DemoSSTS
                 {
                     byte[] intermdata = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                   RegisterMemBank, (short)(BinHighLimitStartAddress + (i * 2)), 2);
-                    // The signed cast is undone by the ushort cast, so it has no effect on the
-                    // decoded value.
-                    short interdata = (short)(intermdata[0] << 8 | intermdata[1]);
-                    hl_temp.Add(FixPToFloat((ushort)interdata));
+                    ushort interdata = (ushort)(intermdata[0] << 8 | intermdata[1]);
+                    hl_temp.Add(FixPToFloat(interdata));
                 }
                 return hl_temp.ToArray();
             }
@@ -2710,8 +2699,8 @@ namespace DemoSSTS
                 {
                     byte[] intermdata = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                   RegisterMemBank, (short)(BinHighLimitStartAddress + (i * 2)), 2);
-                    short interdata = (short)(intermdata[0] << 8 | intermdata[1]);
-                    hl_temp.Add(FixPToFloat((ushort)interdata));
+                    ushort interdata = (ushort)(intermdata[0] << 8 | intermdata[1]);
+                    hl_temp.Add(FixPToFloat(interdata));
                 }
 
                 return hl_temp.ToArray();
@@ -2850,7 +2839,7 @@ namespace DemoSSTS
             {
                 // Two bytes at TID word offset 0x10, each widened to its own ushort.
                 byte[] HW_FW_Ver = ReadWithRetry(TagInfo.GetSource(), TagInfo,
-                    (short)TID_MB, (short)0x0010, (short)2);   //chip revision versions
+                    TID_MB, 0x0010, 2);   //chip revision versions
                 return new ushort[] { BitConverter.ToUInt16(new byte[] { HW_FW_Ver[0], 0 }, 0), BitConverter.ToUInt16(new byte[] { HW_FW_Ver[1], 0 }, 0) };
             }
             catch (Exception e)
@@ -3047,8 +3036,7 @@ namespace DemoSSTS
         {
             try
             {
-                byte[] read_data = new byte[4];
-                read_data = ReadWithRetry(TagInfo.GetSource(), TagInfo,
+                byte[] read_data = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                        RegisterMemBank, InitDateLowAddress, 4);
 
                 // An all-zero date register is treated as never set.
@@ -3071,7 +3059,6 @@ namespace DemoSSTS
                 bool flag = false;
                 byte[] read_data;
 
-                read_data = new byte[2];
                 read_data = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                        RegisterMemBank, ControlRegisterAddress, 2);
                 tempShort = (ushort)(read_data[0] << 8 | read_data[1]);//LSB/MSB
@@ -3089,8 +3076,7 @@ namespace DemoSSTS
             try
             {
                 ushort tempShort = 0;
-                byte[] read_data = new byte[2];
-                read_data = ReadWithRetry(TagInfo.GetSource(), TagInfo,
+                byte[] read_data = ReadWithRetry(TagInfo.GetSource(), TagInfo,
                                                        RegisterMemBank, SamplingDelayAddress, 2);
                 tempShort = (ushort)(read_data[0] << 8 | read_data[1]);//LSB/MSB
                 return tempShort;
