@@ -37,7 +37,6 @@ namespace DemoSSTS
         {
             InitializeComponent();
             this.TheSSTS = tag;
-            GraphPane pane = zedGraphControl2.GraphPane;
             this.ParentFormButton = parentFormButton;
             // The caller's button stays disabled until this form closes, so only one chart is open
             // at a time.
@@ -64,11 +63,10 @@ namespace DemoSSTS
 
         private void Draw(ZedGraphControl zgc)
         {
-            ZedGraphControl zgc2 = zgc;
             // A fresh pane is made on every draw, so Refresh does not stack curves, limit lines or
             // title text on top of the previous draw.
-            zedGraphControl2.GraphPane = new GraphPane();
-            myPane = zgc2.GraphPane;
+            zgc.GraphPane = new GraphPane();
+            myPane = zgc.GraphPane;
             myPane.Title.Text = "Temperature Graph";
             myPane.YAxis.Title.Text = "Temperature (°C)";
             myPane.XAxis.Scale.FontSpec.Angle = 90;
@@ -177,7 +175,7 @@ namespace DemoSSTS
                     else
                     {
                         // Each later band spans the gap between this limit and the one before it.
-                        width = (float)Math.Abs(hls[i - 1] - hls[i]);
+                        width = Math.Abs(hls[i - 1] - hls[i]);
 
                         BoxObj obj = new BoxObj(0, Math.Round(hls[i], 1), 1, width);
                         obj.Fill = new Fill(Color.Red);
@@ -215,10 +213,10 @@ namespace DemoSSTS
 
                 myPane.Chart.Fill = new Fill(Color.White);
 
-                Rectangle rect = zgc2.DisplayRectangle;
+                Rectangle rect = zgc.DisplayRectangle;
                 // The pane is laid out to the control's current size before the axes are
                 // recalculated.
-                using (Graphics g = zgc2.CreateGraphics())
+                using (Graphics g = zgc.CreateGraphics())
                     myPane.ReSize(g, new RectangleF(rect.Location, new SizeF(rect.Size.Width, rect.Size.Height)));
 
                 DateTime shipDate = TheSSTS.getShippingDate();
